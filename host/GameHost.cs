@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using TMPro;
+
+namespace Host
+{
+    /// <summary>Plays Unity's part: builds the scene, runs the frames and carries out typed commands.</summary>
+    public sealed class GameHost
+    {
+        private GameObject _hovered;
+
+        public GameHost(string dataPath)
+        {
+            Engine.Reset();
+            Application.persistentDataPath = dataPath;
+            SceneBuilder.Register();
+        }
+
+        public bool Ended => Application.QuitRequested;
+
+        public void Start() => SceneBuilder.Build();
+
+        /// <summary>Runs the commands, one to a line, until quit, Application.Quit or their end.</summary>
+        public void Run(TextReader input)
+        {
+            string line;
+            while (!Ended && (line = input.ReadLine()) != null)
+            {
+                if (!Execute(line))
+                {
+                    break;
+                }
+            }
+        }
+
+        /// <summary>Carries out one command; false once the run should end.</summary>
+        public bool Execute(string line)
+        {
+            string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                return true;
+            }
+
+            try
+            {
+                switch (words[0].ToLowerInvariant())
+                {
+                    case "wait":
+                        Frames(Seconds(words[1]));
+                        break;
+                    case "frames":
+                        Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
+                        break;
+                    case "key":
+                        Input.Press(Key(words[1]));
+                        Frames(1);
+                        Input.Release(Key(words[1]));
+                        Frames(1);
+                        break;
+                    case "hold":
+                        Input.Press(Key(words[1]));
+                        Frames(Seconds(words[2]));
+                        Input.Release(Key(words[1]));
+                        Frames(1);
+                        break;
+                    case "click":
+                        Click(words[1], words.Length > 2 ? words[2] : "left");
+                        Frames(1);
+                        break;
+                    case "drag":
+                        Drag(words[1], Number(words[2]), Number(words[3]));
+                        break;
+                    case "screen":
+                        Console.Write(Screen());
+                        break;
+                    case "seed":
+                        UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture));
+                        break;
+                    case "quit":
+                        return false;
+                    default:
+                        Console.WriteLine($"host: unknown command '{words[0]}'");
+                        break;
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+            {
+                Console.WriteLine($"host: {line.Trim()}: {e.Message}");
+            }
+
+            return !Ended;
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !Ended; i++)
+            {
+                Engine.RunFrame();
+            }
+        }
+
+        /// <summary>The active objects that show text or take clicks, indented by hierarchy.</summary>
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            foreach (GameObject root in Engine.RootObjects.ToArray())
+            {
+                Describe(root.transform, 0, text);
+            }
+
+            return text.ToString();
+        }
+
+        private static void Describe(Transform t, int depth, StringBuilder text)
+        {
+            if (!t.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+
+            TMP_Text label = t.GetComponent<TMP_Text>();
+            bool clickable = Clickable(t.gameObject);
+            if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) || clickable)
+            {
+                Selectable selectable = t.GetComponent<Selectable>();
+                text.Append(new string(' ', depth * 2)).Append(t.name);
+                if (label != null && !string.IsNullOrEmpty(label.text))
+                {
+                    text.Append(": \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+                }
+
+                if (clickable)
+                {
+                    text.Append(selectable != null && !selectable.interactable ? " [click, disabled]" : " [click]");
+                }
+
+                text.AppendLine();
+                depth++;
+            }
+
+            foreach (Transform child in t)
+            {
+                Describe(child, depth, text);
+            }
+        }
+
+        private static bool Clickable(GameObject go) =>
+            go.GetComponents<Behaviour>().Any(b => b.enabled && (b is IPointerClickHandler || b is IPointerDownHandler && !(b is Selectable && !(b is Button))));
+
+        /// <summary>The active object at a path of names from the root, or with a unique name or path ending.</summary>
+        public static GameObject Find(string path)
+        {
+            string[] parts = path.Split('/');
+            List<GameObject> found = Engine.RootObjects.ToArray()
+                .SelectMany(r => r.GetComponentsInChildren<Transform>())
+                .Where(t => Matches(t, parts))
+                .Select(t => t.gameObject)
+                .ToList();
+            if (found.Count == 0)
+            {
+                throw new ArgumentException("no active object " + path);
+            }
+
+            if (found.Count > 1)
+            {
+                throw new ArgumentException($"{found.Count} active objects match {path}");
+            }
+
+            return found[0];
+        }
+
+        private static bool Matches(Transform t, string[] parts)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+            {
+                if (t == null || t.name != parts[i])
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        public void Click(string path, string button = "left")
+        {
+            GameObject target = Find(path);
+            PointerEventData data = Pointer(target, button);
+            Hover(target, data);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        public void Drag(string path, float dx, float dy)
+        {
+            const int steps = 10;
+            GameObject target = Find(path);
+            PointerEventData data = Pointer(target, "left");
+            Hover(target, data);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.initializePotentialDrag);
+            data.dragging = true;
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
+            for (int i = 0; i < steps; i++)
+            {
+                data.delta = new Vector2(dx / steps, dy / steps);
+                data.position += data.delta;
+                Input.mousePosition = data.position;
+                ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
+                Frames(1);
+            }
+
+            data.eligibleForClick = false;
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
+            data.dragging = false;
+            Frames(1);
+        }
+
+        private void Hover(GameObject target, PointerEventData data)
+        {
+            if (_hovered == target)
+            {
+                return;
+            }
+
+            if (_hovered != null)
+            {
+                ExecuteEvents.ExecuteHierarchy(_hovered, data, ExecuteEvents.pointerExitHandler);
+            }
+
+            _hovered = target;
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerEnterHandler);
+        }
+
+        private static PointerEventData Pointer(GameObject target, string button)
+        {
+            Vector3 at = target.transform.position;
+            Input.mousePosition = at;
+            return new PointerEventData(null)
+            {
+                button = (PointerEventData.InputButton)Enum.Parse(typeof(PointerEventData.InputButton), button, true),
+                position = at,
+                pressPosition = at,
+                eligibleForClick = true,
+                pointerPress = target
+            };
+        }
+
+        private static readonly Dictionary<string, KeyCode> Aliases = new Dictionary<string, KeyCode>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Enter"] = KeyCode.Return,
+            ["Esc"] = KeyCode.Escape,
+            ["1"] = KeyCode.Alpha1,
+            ["2"] = KeyCode.Alpha2,
+            ["3"] = KeyCode.Alpha3
+        };
+
+        private static KeyCode Key(string name) =>
+            Aliases.TryGetValue(name, out KeyCode alias) ? alias : (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+        private static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        private static int Seconds(string s) => (int)Math.Round(Number(s) / Engine.FrameTime);
+    }
+}

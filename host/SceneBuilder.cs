@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using AlvoRo;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>Builds the game's one scene, as Unity loads it from the scene file.</summary>
+    public static class SceneBuilder
+    {
+        public static void Build()
+        {
+            var roots = new List<GameObject>();
+
+            GameObject camera = Root(roots, "Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            var canvas = new GameObject("Canvas");
+            canvas.transform.SetParent(camera.transform, false);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<GraphicRaycaster>();
+
+            Root(roots, "CustomCanvasScaler", typeof(CustomCanvasScaler));
+            Root(roots, "ParticleManager", typeof(ParticleManager));
+
+            foreach (GameObject root in roots)
+            {
+                Prefabs.FillAll(root);
+            }
+
+            foreach (GameObject root in roots)
+            {
+                root.SetActive(true);
+            }
+        }
+
+        /// <summary>Registers the builder, so that SceneManager.LoadScene builds the scene again.</summary>
+        public static void Register() => SceneManager.SceneBuilder = Build;
+
+        private static GameObject Root(List<GameObject> roots, string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            foreach (Type type in components)
+            {
+                go.AddComponent(type);
+            }
+
+            roots.Add(go);
+            return go;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace AlvoRo
+{
+    public enum MercenaryType
+    {
+        None,
+        Trooper,
+        Scout,
+        Medic,
+        Sniper,
+        Commandos,
+        DeltaScout,
+        HellStriker,
+        Deltasquad
+    }
+}
