@@ -21,8 +21,21 @@ namespace Host
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<GraphicRaycaster>();
 
+            Root(roots, "GameManager", typeof(GameManager));
+            Root(roots, "Loader", typeof(Loader));
+            Root(roots, "ScreenManager", typeof(ScreenManager));
+            Root(roots, "MenuManager", typeof(MenuManager));
+            Root(roots, "SoundManager", typeof(SoundManager));
+            Root(roots, "CursorController", typeof(CursorController));
             Root(roots, "CustomCanvasScaler", typeof(CustomCanvasScaler));
+            Root(roots, "KeyManager", typeof(KeyManager));
             Root(roots, "ParticleManager", typeof(ParticleManager));
+            Root(roots, "FlyingObjsManager", typeof(FlyingObjsManager));
+            Root(roots, "FxLabelManager", typeof(FxLabelManager));
+            Root(roots, "TutorialManager", typeof(TutorialManager));
+            Root(roots, "WorldMapFactory", typeof(WorldMapFactory));
+            Root(roots, "LoadingScreen", typeof(LoadingScreen));
+            Root(roots, "SteamManager", typeof(SteamManager), typeof(SteamAchievements));
 
             foreach (GameObject root in roots)
             {

@@ -73,7 +73,7 @@ namespace AlvoRo
         /// Reports NONE once the avatar is dead or absent, so callers can treat a dead monster's
         /// cell as empty.
         /// </summary>
-        public MonsterType MonsterType => MonsterAvatar != null && MonsterAvatar.IsAlive ? MonsterAvatar.MonsterType : MonsterType.NONE;
+        public MonsterType MonsterType => MonsterAvatar != null && MonsterAvatar.IsAlive ? MonsterAvatar.MonsterType : MonsterType.None;
         public MonsterAvatar MonsterAvatar { get; private set; }
 
         private void Start()

@@ -25,7 +25,7 @@ namespace AlvoRo
 
             // Reversed enum order sets priority: First() in OnValueChanged picks the
             // highest-valued applied mode, so later enum members win over earlier ones.
-            _appliedModes = Enum.GetValues(typeof(CursorMode)).Cast<CursorMode>().Reverse().ToDictionary(x => x, y => false);
+            _appliedModes = Enum.GetValues(typeof(CursorMode)).Cast<CursorMode>().Where(x => x != CursorMode.None).Reverse().ToDictionary(x => x, y => false);
             _cursorData = _appliedModes.Keys.ToDictionary(x => x, y => new CursorData(GetHotspot(y), GetTexture(y)));
             // Normal stays applied for the whole lifetime, so First() always finds a match and
             // never throws on an empty set.

@@ -296,7 +296,7 @@ namespace AlvoRo
             _shineTweener.SafeKill();
             var worldMapScreen = ScreenManager.Instance.ActivateScreen<WorldMapScreen>();
             // A farm victory returns the map to farm mode, while other wins go back to raid start.
-            worldMapScreen.Init( _raidData.IsFarm ? WorkMode.Farm : WorkMode.StartRaid, _raidData.CurrentMerc, true );
+            worldMapScreen.Init( _raidData.IsFarm ? WorkMode.CompleteFarmRaid : WorkMode.CompleteRaid, _raidData.CurrentMerc, true );
             MenuManager.Instance.CloseMenu<LevelCompleteMenu>();
             IsAnimationActive = false;
         }

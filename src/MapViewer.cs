@@ -199,7 +199,7 @@ namespace AlvoRo
         {
             LoadingScreen.Instance.Completed -= OnLoadingCompleted;
 
-            if (_raidData.CurrentMapEvent != MapEventType.Empty)
+            if (_raidData.CurrentMapEvent != MapEvent.Empty)
             {
                 var menu = MenuManager.Instance.OpenMenu<MapEventMenu>();
                 menu.SetEvent(_raidData.CurrentMapEvent);

@@ -186,7 +186,7 @@ namespace AlvoRo
 
         public void Save()
         {
-            VisualLogger.Debug1("[Merc] Save merc data.");
+            VisualLogger.Runtime.VisualLogger.Debug1("[Merc] Save merc data.");
 
             List<MercenarySaveData> mercData = _mercenaries.Values.Select(m => m.Save()).ToList();
             var json = JsonConvert.SerializeObject(mercData, new[] { new StringEnumConverter() });

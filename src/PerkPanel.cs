@@ -106,7 +106,7 @@ namespace AlvoRo
             var isAvailable = _model.IsAvailableForSale;
 
             _perkUpgradeButton.interactable = isAvailable && !_blickAnimation.IsPlaying();
-            _cursorHandler.Mode = isAvailable ? CursorMode.ACTIVE : CursorMode.DISABLED;
+            _cursorHandler.Mode = isAvailable ? CursorMode.Take : CursorMode.Unavailable;
 
             _perkUpgradeCost.text = _model.UpgradeCost.ToString();
             // The percent format multiplies by 100, so 0.125 shows as "12.5%".

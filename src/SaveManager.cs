@@ -62,6 +62,7 @@ namespace AlvoRo {
             PlayerPrefs.DeleteKey("Heart");
 
             PlayerPrefs.DeleteKey("Monsters.data");
+            PlayerPrefs.DeleteKey("Locations.data");
             PlayerPrefs.DeleteKey("Mercenaries.data");
             PlayerPrefs.DeleteKey("SpaceshipData.data");
             PlayerPrefs.DeleteKey("Credits.data");

@@ -134,7 +134,7 @@ namespace AlvoRo
             buyCost.text = cost.ToString();
             var buyable = Singleton<Credits>.Instance.Value >= cost;
             buyButton.interactable = buyable;
-            _cursorHandler.Mode = buyable ? CursorMode.Pointer : CursorMode.Denied;
+            _cursorHandler.Mode = buyable ? CursorMode.Take : CursorMode.Unavailable;
         }
 
         public override void OnEnterPressed()

@@ -109,4 +109,66 @@ namespace AlvoRo
         [Category(WeaponGroup.Chaingun)]
         CyborgChaingun
     }
+
+    /// <summary>
+    /// An owned weapon. Its rounds come from the global ammo stock: the magazine holds CurrentAmmo
+    /// of them, and a reload fills it from the stock.
+    /// </summary>
+    public class Weapon
+    {
+        public Weapon(WeaponSettings settings)
+        {
+            Settings = settings;
+        }
+
+        public WeaponSettings Settings { get; }
+
+        public WeaponType Type => Settings.Type;
+
+        public WeaponGroup Group => Type.GetGroup();
+
+        public string Id => Settings.Id;
+
+        public string AmmoId => Settings.AmmoId;
+
+        public int Damage => Settings.Damage;
+
+        public AmmoType AmmoType => Settings.AmmoType;
+
+        public bool EndlessAmmo => Settings.EndlessAmmo;
+
+        public int AmmoCapacity => Settings.AmmoCapacity;
+
+        public float CritModifier => Settings.CritModifier;
+
+        public int CritChance => Settings.CritChance;
+
+        public int MissChance => Settings.MissChance;
+
+        public CoverType Cover => Settings.Cover;
+
+        public Mercenary Owner { get; set; }
+
+        public MercenaryType OwnerType => Owner?.Type ?? MercenaryType.None;
+
+        public bool IsFreezed { get; set; }
+
+        public int CurrentAmmo { get; private set; }
+
+        public int TotalAmmo => EndlessAmmo ? AmmoCapacity : Singleton<GlobalInventory>.Instance.GetAmmo(AmmoType);
+
+        public bool HasAmmo => EndlessAmmo || CurrentAmmo > 0;
+
+        public void SpendAmmo()
+        {
+            if (CurrentAmmo > 0)
+            {
+                CurrentAmmo--;
+            }
+        }
+
+        public bool CanBeReloaded() => !EndlessAmmo && CurrentAmmo < AmmoCapacity && TotalAmmo > CurrentAmmo;
+
+        public void Reload() => CurrentAmmo = System.Math.Min(AmmoCapacity, TotalAmmo);
+    }
 }

@@ -12,7 +12,7 @@ namespace AlvoRo
 
         protected override void OnClick()
         {
-            if (WorldMapScreen == null || State != AbstractWorldMapNodeButtonState.Actual)
+            if (WorldMapScreen == null || State != WorldMapNodeState.Actual)
                 return;
             WorldMapScreen.StartDialog();
         }

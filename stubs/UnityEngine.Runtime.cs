@@ -336,7 +336,9 @@ namespace UnityEngine
 
         public static void LogError(object message) => Application.Write(LogType.Error, message?.ToString());
 
-        public static void LogException(Exception e) => Application.Write(LogType.Exception, e.ToString());
+        /// <summary>The exception and the frame it came from.</summary>
+        public static void LogException(Exception e) =>
+            Application.Write(LogType.Exception, $"{e.GetType().Name}: {e.Message}\n  {e.StackTrace?.Split('\n')[0].Trim()}");
 
         public static void Break() => Application.Write(LogType.Warning, "Debug.Break");
     }

@@ -1,0 +1,9 @@
+namespace AlvoRo
+{
+    public enum AbilityState
+    {
+        Active,
+        Inactive,
+        Disabled
+    }
+}

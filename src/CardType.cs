@@ -1,0 +1,13 @@
+namespace AlvoRo
+{
+    public enum CardType
+    {
+        Mercenary,
+        RandomMercenary,
+        Location,
+        Monster,
+        Item,
+        Weapon,
+        Credits
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace AlvoRo
+{
+    public class Cards : SingletonSettings<Cards>
+    {
+        [JsonProperty("Cards")] private List<CardInfo> _cards = new List<CardInfo>();
+
+        public CardInfo GetCardInfo(string id, CardType type) => _cards.First(x => x.Id == id && x.Type == type);
+
+        /// <summary>
+        /// A weighted pick among the cards of that rarity.
+        /// </summary>
+        public CardInfo GetRandomCard(CardRarity rarity) => DropManager<CardInfo>.GenerateDrop(_cards.Where(x => x.Rarity == rarity).ToList(), x => x.Value);
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace AlvoRo
+{
+    public static class CursorUtility
+    {
+        /// <summary>
+        /// A left click at the mouse's position.
+        /// </summary>
+        public static PointerEventData GenerateClickData() => new PointerEventData(EventSystem.current)
+        {
+            button = PointerEventData.InputButton.Left,
+            position = Input.mousePosition,
+            pressPosition = Input.mousePosition,
+            eligibleForClick = true
+        };
+
+        /// <summary>
+        /// Puts the cursor in the middle of the screen.
+        /// </summary>
+        public static void CenterCursor() => Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+    }
+}

@@ -1,0 +1,12 @@
+namespace AlvoRo
+{
+    public enum ItemKind
+    {
+        None,
+        Medkit,
+        Antidote,
+        Credits,
+        Ammo,
+        Goldbox
+    }
+}

@@ -1,0 +1,10 @@
+namespace AlvoRo
+{
+    public enum MapType
+    {
+        Normal,
+        BigRooms,
+        BigRoomsWorld,
+        CorridorWorld
+    }
+}

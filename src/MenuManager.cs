@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace AlvoRo
+{
+    /// <summary>
+    /// Opens menus from their prefabs, "Prefabs/&lt;Type&gt;", over the screens, one instance of each.
+    /// Enter and Escape go to the top menu, or to the active screen when no menu is open.
+    /// </summary>
+    public class MenuManager : MonoBehaviour
+    {
+        private readonly Dictionary<Type, CommonMenu> _menus = new Dictionary<Type, CommonMenu>();
+        private readonly List<CommonMenu> _opened = new List<CommonMenu>();
+
+        public static MenuManager Instance { get; private set; }
+
+        public event Action<CommonMenu> MenuOpened = m => { };
+        public event Action<CommonMenu> MenuClosed = m => { };
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        private void OnDestroy()
+        {
+            MenuOpened = m => { };
+            MenuClosed = m => { };
+        }
+
+        private void Update()
+        {
+            bool enter = Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter);
+            bool escape = Input.GetKeyDown(KeyCode.Escape);
+            if (!enter && !escape)
+            {
+                return;
+            }
+
+            _opened.RemoveAll(x => x == null);
+            CommonMenu top = _opened.LastOrDefault();
+            if (top != null)
+            {
+                if (enter)
+                {
+                    top.OnEnterPressed();
+                }
+                else
+                {
+                    top.OnCloseButtonClick();
+                }
+            }
+            else if (ScreenManager.Instance != null)
+            {
+                ScreenManager.Instance.SendKey(enter);
+            }
+        }
+
+        public T OpenMenu<T>() where T : CommonMenu
+        {
+            if (!_menus.TryGetValue(typeof(T), out CommonMenu menu) || menu == null)
+            {
+                menu = Instantiate(Resources.Load<T>("Prefabs/" + typeof(T).Name), ScreenManager.CanvasTransform, false);
+                menu.name = typeof(T).Name;
+                _menus[typeof(T)] = menu;
+            }
+
+            _opened.Remove(menu);
+            _opened.Add(menu);
+            menu.transform.SetAsLastSibling();
+            menu.gameObject.SetActive(true);
+            MenuOpened(menu);
+            return (T)menu;
+        }
+
+        public void CloseMenu<T>() where T : CommonMenu
+        {
+            if (_menus.TryGetValue(typeof(T), out CommonMenu menu))
+            {
+                CloseMenu(menu);
+            }
+        }
+
+        public void CloseMenu(CommonMenu menu)
+        {
+            if (menu == null || !_opened.Remove(menu))
+            {
+                return;
+            }
+
+            menu.gameObject.SetActive(false);
+            MenuClosed(menu);
+        }
+
+        public T GetOpenedMenu<T>() where T : CommonMenu => _opened.OfType<T>().FirstOrDefault(x => x != null);
+
+        public int GetOpenedMenusCount() => _opened.Count(x => x != null);
+
+        public bool IsAnyMenuOpened(Type except = null) => _opened.Any(x => x != null && x.GetType() != except);
+    }
+}

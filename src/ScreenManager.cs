@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace AlvoRo
+{
+    /// <summary>
+    /// Runs the full-screen screens, made from their prefabs "Prefabs/&lt;Type&gt;" under the main
+    /// camera's canvas, one instance of each. A screen with a Hide method leaves through it;
+    /// the others are deactivated.
+    /// </summary>
+    public class ScreenManager : MonoBehaviour
+    {
+        private readonly Dictionary<Type, CommonScreen> _screens = new Dictionary<Type, CommonScreen>();
+        private readonly List<CommonScreen> _active = new List<CommonScreen>();
+
+        public static ScreenManager Instance { get; private set; }
+
+        public static Transform CanvasTransform => Camera.main.GetComponentInChildren<Canvas>().transform;
+
+        public event Action<CommonScreen> ScreenActivated = s => { };
+        public event Action<CommonScreen> ScreenDeactivated = s => { };
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        private void OnDestroy()
+        {
+            ScreenActivated = s => { };
+            ScreenDeactivated = s => { };
+        }
+
+        public T ActivateScreen<T>() where T : CommonScreen
+        {
+            if (!_screens.TryGetValue(typeof(T), out CommonScreen screen) || screen == null)
+            {
+                screen = Instantiate(Resources.Load<T>("Prefabs/" + typeof(T).Name), CanvasTransform, false);
+                screen.name = typeof(T).Name;
+                screen.Init(this);
+                _screens[typeof(T)] = screen;
+            }
+
+            _active.Remove(screen);
+            _active.Add(screen);
+            screen.transform.SetAsLastSibling();
+            screen.gameObject.SetActive(true);
+            ScreenActivated(screen);
+            return (T)screen;
+        }
+
+        public void DeactivateScreen<T>() where T : CommonScreen
+        {
+            T screen = GetScreen<T>();
+            if (screen == null || !_active.Remove(screen))
+            {
+                return;
+            }
+
+            MethodInfo hide = screen.GetType().GetMethod("Hide", Type.EmptyTypes);
+            if (hide != null)
+            {
+                hide.Invoke(screen, null);
+            }
+            else
+            {
+                screen.gameObject.SetActive(false);
+            }
+
+            ScreenDeactivated(screen);
+        }
+
+        public T GetScreen<T>() where T : CommonScreen =>
+            _screens.TryGetValue(typeof(T), out CommonScreen screen) && screen != null ? (T)screen : null;
+
+        /// <summary>
+        /// Enter or Escape for the screen on top.
+        /// </summary>
+        public void SendKey(bool enter)
+        {
+            _active.RemoveAll(x => x == null);
+            CommonScreen top = _active.LastOrDefault();
+            if (top == null)
+            {
+                return;
+            }
+
+            if (enter)
+            {
+                top.OnEnterPressed();
+            }
+            else
+            {
+                top.OnEscapePressed();
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AlvoRo
+{
+    public enum WorldMapDirection
+    {
+        LeftToRight,
+        RightToLeft
+    }
+}
