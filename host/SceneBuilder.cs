@@ -42,6 +42,9 @@ namespace Host
                 Prefabs.FillAll(root);
             }
 
+            // GameManager enables its timer once initialized.
+            roots.Find(r => r.name == "GameManager").GetComponentInChildren<GameTimer>(true).enabled = false;
+
             foreach (GameObject root in roots)
             {
                 root.SetActive(true);

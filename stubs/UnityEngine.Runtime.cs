@@ -477,9 +477,28 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
-        public bool loop { get; set; }
+        [SerializeField] private AudioClip m_Clip;
+        [SerializeField] private float m_Volume = 1;
+        [SerializeField] private bool m_Loop;
+
+        public AudioClip clip
+        {
+            get => m_Clip;
+            set => m_Clip = value;
+        }
+
+        public float volume
+        {
+            get => m_Volume;
+            set => m_Volume = Mathf.Clamp01(value);
+        }
+
+        public bool loop
+        {
+            get => m_Loop;
+            set => m_Loop = value;
+        }
+
         public bool isPlaying { get; private set; }
         public AudioClip LastPlayed { get; private set; }
 
@@ -497,8 +516,13 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
+        [SerializeField] private RuntimeAnimatorController m_Controller;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => m_Controller;
+            set => m_Controller = value;
+        }
 
         public string State { get; private set; }
 
@@ -587,9 +611,13 @@ namespace UnityEngine
             set => m_Alpha = Mathf.Clamp01(value);
         }
 
-        public bool blocksRaycasts { get; set; } = true;
+        [SerializeField] private bool m_BlocksRaycasts = true;
 
-        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts
+        {
+            get => m_BlocksRaycasts;
+            set => m_BlocksRaycasts = value;
+        }
     }
 
     public sealed class RectTransformUtility

@@ -422,7 +422,13 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public float scaleFactor { get; set; } = 1;
+        [SerializeField] private float m_ScaleFactor = 1;
+
+        public float scaleFactor
+        {
+            get => m_ScaleFactor;
+            set => m_ScaleFactor = value;
+        }
     }
 
     public class GraphicRaycaster : UIBehaviour
@@ -462,7 +468,13 @@ namespace UnityEngine.UI
     /// <summary>Lays the active children out in a row or a column, in sibling order.</summary>
     public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour, ILayoutGroup
     {
-        public float spacing { get; set; }
+        [SerializeField] private float m_Spacing;
+
+        public float spacing
+        {
+            get => m_Spacing;
+            set => m_Spacing = value;
+        }
 
         internal abstract bool Vertical { get; }
 
@@ -513,9 +525,14 @@ namespace UnityEngine.Video
     /// <summary>Plays no picture: it is prepared a frame after Prepare and keeps its play state.</summary>
     public sealed class VideoPlayer : Behaviour
     {
+        [SerializeField] private VideoClip m_Clip;
         private int _preparedFrame = -1;
 
-        public VideoClip clip { get; set; }
+        public VideoClip clip
+        {
+            get => m_Clip;
+            set => m_Clip = value;
+        }
 
         public bool isPrepared => _preparedFrame >= 0 && Time.frameCount > _preparedFrame;
 
