@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -45,11 +46,13 @@ namespace AlvoRo
         public bool IsRewardReady => _state.RewardReady;
 
         /// <summary>
-        /// Moves credits from the player into the spaceship, levelling it up at each threshold.
+        /// Moves credits from the player into the spaceship, levelling it up at each threshold; it
+        /// takes no more than the last level needs.
         /// </summary>
         public void AddCredits(int credits)
         {
-            credits = Math.Min(credits, Singleton<Credits>.Instance.Value);
+            int needed = _levels.Skip(_state.Level).Sum() - _state.Credits;
+            credits = Math.Min(Math.Min(credits, Singleton<Credits>.Instance.Value), needed);
             if (credits <= 0 || IsLastLevelReached)
             {
                 return;

@@ -659,6 +659,7 @@ namespace UnityEngine
             Coroutines.Clear();
             ResetHooks();
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             Resources.ClearCache();
             Application.QuitRequested = false;

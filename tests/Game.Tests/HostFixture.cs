@@ -14,6 +14,15 @@ namespace Game.Tests
 
         protected GameHost NewHost() => new GameHost(DataPath);
 
+        /// <summary>Starts the scene and runs it until Loader has loaded every settings class and singleton.</summary>
+        protected GameHost Boot()
+        {
+            GameHost host = NewHost();
+            host.Start();
+            host.Execute("wait 3");
+            return host;
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(DataPath))
