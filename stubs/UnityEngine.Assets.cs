@@ -116,7 +116,13 @@ namespace UnityEngine
 
         internal static bool IsPlainSerializable(Type t) =>
             t.IsClass && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) &&
-            !typeof(IEnumerable).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+            !typeof(IEnumerable).IsAssignableFrom(t);
+
+        /// <summary>A plain serializable object: its parameterless constructor runs where it has one, as in Unity.</summary>
+        internal static object NewPlain(Type t) =>
+            t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 
         /// <summary>A detached template of the type, its serialized fields filled with placeholders.</summary>
         public static GameObject Blank(string name, Type type)
@@ -211,7 +217,7 @@ namespace UnityEngine
 
             if (IsPlainSerializable(type) || type.Namespace == "UnityEngine.Events" && !type.IsAbstract)
             {
-                object plain = Activator.CreateInstance(type, true);
+                object plain = NewPlain(type);
                 FillFields(plain, owner, depth);
                 return plain;
             }
@@ -370,7 +376,7 @@ namespace UnityEngine
 
             if (token is JObject obj && IsPlainSerializable(type))
             {
-                object plain = Activator.CreateInstance(type, true);
+                object plain = NewPlain(type);
                 Assign(plain, obj, root);
                 return plain;
             }
@@ -509,7 +515,7 @@ namespace UnityEngine
 
             if (Prefabs.IsPlainSerializable(t) || t.Namespace == "UnityEngine.Events")
             {
-                object copy = Activator.CreateInstance(t, true);
+                object copy = Prefabs.NewPlain(t);
                 foreach (FieldInfo f in Prefabs.SerializedFields(t, false))
                 {
                     f.SetValue(copy, CopyValue(f.GetValue(value), f.FieldType, map));
