@@ -165,5 +165,30 @@ namespace Game.Tests
             Assert.Equal(1, preset[1, 1]);
             Assert.Equal(Preset.Filler, preset.Body[2, 2]);
         }
+    
+
+        [Fact]
+        public void WorldMapSettingsEditorSavesWhatItLoaded()
+        {
+            Boot();
+            string file = UnityEngine.Application.dataPath + "/Resources/Settings/WorldMapSettings.json";
+            string original = System.IO.File.ReadAllText(file);
+            var editor = new UnityEngine.GameObject("editor").AddComponent<WorldMapSettingsEditor>();
+            try
+            {
+                editor.LoadInstance();
+                editor.SaveInstance();
+                var saved = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(file));
+                var shipped = Newtonsoft.Json.Linq.JObject.Parse(original);
+                Assert.Equal(shipped["RewardLocations"].Select(r => (int)r["Id"]), saved["RewardLocations"].Select(r => (int)r["Id"]));
+                Assert.Equal(shipped["RewardLocations"].Select(r => (string)r["Cards"][0]["Id"]), saved["RewardLocations"].Select(r => (string)r["Cards"][0]["Id"]));
+                Assert.Equal(shipped["StorylineLocations"].Count(), saved["StorylineLocations"].Count());
+                Assert.Equal((int)shipped["SectionChanceToInvertDirection"], (int)saved["SectionChanceToInvertDirection"]);
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(file, original);
+            }
+        }
     }
 }
