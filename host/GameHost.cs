@@ -107,7 +107,7 @@ namespace Host
             }
         }
 
-        /// <summary>The active objects that show text or take clicks, indented by hierarchy.</summary>
+        /// <summary>The active objects that show text or take clicks, indented by hierarchy, under the screens and menus on the canvas.</summary>
         public string Screen()
         {
             var text = new StringBuilder();
@@ -128,7 +128,8 @@ namespace Host
 
             TMP_Text label = t.GetComponent<TMP_Text>();
             bool clickable = Clickable(t.gameObject);
-            if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) || clickable)
+            bool onCanvas = t.parent != null && t.parent.GetComponent<Canvas>() != null;
+            if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) || clickable || onCanvas)
             {
                 Selectable selectable = t.GetComponent<Selectable>();
                 text.Append(new string(' ', depth * 2)).Append(t.name);

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using AlvoRo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -42,8 +44,6 @@ namespace Host
                 Prefabs.FillAll(root);
             }
 
-            // GameManager enables its timer once initialized.
-            roots.Find(r => r.name == "GameManager").GetComponentInChildren<GameTimer>(true).enabled = false;
 
             foreach (GameObject root in roots)
             {
@@ -54,11 +54,27 @@ namespace Host
         /// <summary>Registers the builder, so that SceneManager.LoadScene builds the scene again.</summary>
         public static void Register() => SceneManager.SceneBuilder = Build;
 
+        /// <summary>
+        /// A root object, from its scene data "Scene/&lt;name&gt;" where the scene sets values or
+        /// children that code looks up, else blank.
+        /// </summary>
         private static GameObject Root(List<GameObject> roots, string name, params Type[] components)
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            foreach (Type type in components)
+            GameObject go;
+            if (Resources.Load<TextAsset>("Scene/" + name) != null)
+            {
+                GameObject data = Resources.Load<GameObject>("Scene/" + name);
+                data.SetActive(false);
+                go = Object.Instantiate(data);
+                go.name = name;
+            }
+            else
+            {
+                go = new GameObject(name);
+                go.SetActive(false);
+            }
+
+            foreach (Type type in components.Where(t => go.GetComponent(t) == null))
             {
                 go.AddComponent(type);
             }

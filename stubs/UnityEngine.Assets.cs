@@ -257,8 +257,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Builds a prefab from its JSON: a node is {name, active, tag, components: {Type: {member: value}},
-        /// children: [node]}. A string given for an object member names a node of the prefab by path, or
-        /// another resource as "res:Path".
+        /// children: [node]}. A string given for an object member names a node of the prefab by its path
+        /// from the root ("" the root, "." the node itself, or a unique name), or another resource as
+        /// "res:Path".
         /// </summary>
         internal static GameObject Build(JObject json, Type asked)
         {
@@ -271,7 +272,7 @@ namespace UnityEngine
 
             foreach ((object target, JObject values) in members)
             {
-                Assign(target, values, root);
+                Assign(target, values, root, ((Component)target).gameObject);
             }
 
             FillAll(root);
@@ -300,7 +301,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static void Assign(object target, JObject values, GameObject root)
+        private static void Assign(object target, JObject values, GameObject root, GameObject owner)
         {
             foreach (JProperty p in values.Properties())
             {
@@ -314,10 +315,10 @@ namespace UnityEngine
                 switch (member)
                 {
                     case FieldInfo f:
-                        f.SetValue(target, Convert(p.Value, f.FieldType, root));
+                        f.SetValue(target, Convert(p.Value, f.FieldType, root, owner));
                         break;
                     case PropertyInfo prop when prop.CanWrite:
-                        prop.SetValue(target, Convert(p.Value, prop.PropertyType, root));
+                        prop.SetValue(target, Convert(p.Value, prop.PropertyType, root, owner));
                         break;
                     default:
                         throw new ArgumentException($"Prefab sets an unknown member {target.GetType().Name}.{p.Name}");
@@ -325,7 +326,7 @@ namespace UnityEngine
             }
         }
 
-        private static object Convert(JToken token, Type type, GameObject root)
+        private static object Convert(JToken token, Type type, GameObject root, GameObject owner)
         {
             if (token.Type == JTokenType.Null)
             {
@@ -345,7 +346,7 @@ namespace UnityEngine
                     return Resources.Load(path, type);
                 }
 
-                Transform found = path == "" || path == "." ? root.transform : root.transform.Find(path) ??
+                Transform found = path == "." ? owner.transform : path == "" ? root.transform : root.transform.Find(path) ??
                     root.transform.Walk(true).FirstOrDefault(t => t.name == path);
                 if (found == null)
                 {
@@ -361,7 +362,7 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
                 foreach (JToken item in array)
                 {
-                    list.Add(Convert(item, element, root));
+                    list.Add(Convert(item, element, root, owner));
                 }
 
                 if (!type.IsArray)
@@ -377,7 +378,7 @@ namespace UnityEngine
             if (token is JObject obj && IsPlainSerializable(type))
             {
                 object plain = NewPlain(type);
-                Assign(plain, obj, root);
+                Assign(plain, obj, root, owner);
                 return plain;
             }
 
