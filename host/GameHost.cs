@@ -132,7 +132,7 @@ namespace Host
             if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) || clickable || onCanvas)
             {
                 Selectable selectable = t.GetComponent<Selectable>();
-                text.Append(new string(' ', depth * 2)).Append(t.name);
+                text.Append(new string(' ', depth * 2)).Append(t.name).Append(Index(t));
                 if (label != null && !string.IsNullOrEmpty(label.text))
                 {
                     text.Append(": \"").Append(label.text.Replace("\n", "\\n")).Append('"');
@@ -156,15 +156,21 @@ namespace Host
         private static bool Clickable(GameObject go) =>
             go.GetComponents<Behaviour>().Any(b => b.enabled && (b is IPointerClickHandler || b is IPointerDownHandler && !(b is Selectable && !(b is Button))));
 
-        /// <summary>The active object at a path of names from the root, or with a unique name or path ending.</summary>
+        /// <summary>
+        /// The active object at a path of names from the root, or with a unique name or path ending;
+        /// "NAME#N" takes the N-th active object of that name, as screen numbers them.
+        /// </summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Split('/');
-            List<GameObject> found = Engine.RootObjects.ToArray()
-                .SelectMany(r => r.GetComponentsInChildren<Transform>())
-                .Where(t => Matches(t, parts))
-                .Select(t => t.gameObject)
-                .ToList();
+            int hash = path.LastIndexOf('#');
+            int index = hash > 0 && int.TryParse(path.Substring(hash + 1), out int n) ? n : 0;
+            string[] parts = (index > 0 ? path.Substring(0, hash) : path).Split('/');
+            List<GameObject> found = ActiveTransforms().Where(t => Matches(t, parts)).Select(t => t.gameObject).ToList();
+            if (index > 0)
+            {
+                return found.Count >= index ? found[index - 1] : throw new ArgumentException($"no active object {path}");
+            }
+
             if (found.Count == 0)
             {
                 throw new ArgumentException("no active object " + path);
@@ -172,10 +178,20 @@ namespace Host
 
             if (found.Count > 1)
             {
-                throw new ArgumentException($"{found.Count} active objects match {path}");
+                throw new ArgumentException($"{found.Count} active objects match {path}; add #N");
             }
 
             return found[0];
+        }
+
+        private static IEnumerable<Transform> ActiveTransforms() =>
+            Engine.RootObjects.ToArray().SelectMany(r => r.GetComponentsInChildren<Transform>());
+
+        /// <summary>"#N" when other active objects share the name.</summary>
+        private static string Index(Transform t)
+        {
+            List<Transform> same = ActiveTransforms().Where(x => x.name == t.name).ToList();
+            return same.Count > 1 ? "#" + (same.IndexOf(t) + 1) : "";
         }
 
         private static bool Matches(Transform t, string[] parts)

@@ -6,8 +6,9 @@ using UnityEngine;
 namespace AlvoRo
 {
     /// <summary>
-    /// Opens menus from their prefabs, "Prefabs/&lt;Type&gt;", over the screens, one instance of each.
-    /// Enter and Escape go to the top menu, or to the active screen when no menu is open.
+    /// Opens menus from their prefabs, "Prefabs/&lt;Type&gt;", over the screens: a menu is made when it
+    /// opens and destroyed when it closes, so there is one instance of each at most. Enter and Escape
+    /// go to the top menu, or to the active screen when no menu is open.
     /// </summary>
     public class MenuManager : MonoBehaviour
     {
@@ -90,7 +91,9 @@ namespace AlvoRo
                 return;
             }
 
+            _menus.Remove(menu.GetType());
             menu.gameObject.SetActive(false);
+            Destroy(menu.gameObject);
             MenuClosed(menu);
         }
 

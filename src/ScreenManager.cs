@@ -8,8 +8,8 @@ namespace AlvoRo
 {
     /// <summary>
     /// Runs the full-screen screens, made from their prefabs "Prefabs/&lt;Type&gt;" under the main
-    /// camera's canvas, one instance of each. A screen with a Hide method leaves through it;
-    /// the others are deactivated.
+    /// camera's canvas when they activate, one instance of each at most. A screen with a Hide method
+    /// leaves through it; the others are destroyed.
     /// </summary>
     public class ScreenManager : MonoBehaviour
     {
@@ -67,7 +67,9 @@ namespace AlvoRo
             }
             else
             {
+                _screens.Remove(typeof(T));
                 screen.gameObject.SetActive(false);
+                Destroy(screen.gameObject);
             }
 
             ScreenDeactivated(screen);

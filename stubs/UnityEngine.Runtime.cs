@@ -336,9 +336,13 @@ namespace UnityEngine
 
         public static void LogError(object message) => Application.Write(LogType.Error, message?.ToString());
 
-        /// <summary>The exception and the frame it came from.</summary>
-        public static void LogException(Exception e) =>
-            Application.Write(LogType.Exception, $"{e.GetType().Name}: {e.Message}\n  {e.StackTrace?.Split('\n')[0].Trim()}");
+        /// <summary>The exception and the first frame of the game's own code that it passed through.</summary>
+        public static void LogException(Exception e)
+        {
+            string[] frames = (e.StackTrace ?? "").Split('\n').Select(f => f.Trim()).ToArray();
+            string frame = frames.FirstOrDefault(f => !f.StartsWith("at System.") && !f.StartsWith("at UnityEngine.") && !f.StartsWith("at DG.")) ?? frames[0];
+            Application.Write(LogType.Exception, $"{e.GetType().Name}: {e.Message}\n  {frame}");
+        }
 
         public static void Break() => Application.Write(LogType.Warning, "Debug.Break");
     }
