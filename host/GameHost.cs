@@ -140,7 +140,7 @@ namespace Host
 
                 if (clickable)
                 {
-                    text.Append(selectable != null && !selectable.interactable ? " [click, disabled]" : " [click]");
+                    text.Append(selectable != null && !selectable.interactable || Blocked(t) ? " [click, disabled]" : " [click]");
                 }
 
                 text.AppendLine();
@@ -207,9 +207,18 @@ namespace Host
             return true;
         }
 
+        /// <summary>A canvas group that blocks no raycasts keeps the pointer off everything under it.</summary>
+        private static bool Blocked(Transform t) => t.GetComponentsInParent<CanvasGroup>().Any(g => !g.blocksRaycasts);
+
         public void Click(string path, string button = "left")
         {
             GameObject target = Find(path);
+            if (Blocked(target.transform))
+            {
+                Console.WriteLine($"host: {path} takes no clicks now");
+                return;
+            }
+
             PointerEventData data = Pointer(target, button);
             Hover(target, data);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
@@ -221,6 +230,12 @@ namespace Host
         {
             const int steps = 10;
             GameObject target = Find(path);
+            if (Blocked(target.transform))
+            {
+                Console.WriteLine($"host: {path} takes no drags now");
+                return;
+            }
+
             PointerEventData data = Pointer(target, "left");
             Hover(target, data);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);

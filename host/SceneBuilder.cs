@@ -37,7 +37,11 @@ namespace Host
             Root(roots, "TutorialManager", typeof(TutorialManager));
             Root(roots, "WorldMapFactory", typeof(WorldMapFactory));
             Root(roots, "LoadingScreen", typeof(LoadingScreen));
-            Root(roots, "SteamManager", typeof(SteamManager), typeof(SteamAchievements));
+            // The Steam root outlives a restart, so a rebuilt scene keeps the one it has.
+            if (!Engine.RootObjects.Any(r => r.name == "SteamManager"))
+            {
+                Root(roots, "SteamManager", typeof(SteamManager), typeof(SteamAchievements));
+            }
 
             foreach (GameObject root in roots)
             {

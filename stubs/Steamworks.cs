@@ -75,8 +75,10 @@ namespace Steamworks
 
         public static bool IsInitialized { get; private set; }
 
+        /// <summary>A new session of the stand-in client: its stats and achievements start empty.</summary>
         public static bool Init()
         {
+            SteamUserStats.Clear();
             IsInitialized = true;
             return true;
         }
@@ -110,6 +112,13 @@ namespace Steamworks
         private static readonly HashSet<string> Unstored = new HashSet<string>();
 
         public static IReadOnlyDictionary<string, int> StoredStats => Stats;
+
+        internal static void Clear()
+        {
+            Stats.Clear();
+            Achieved.Clear();
+            Unstored.Clear();
+        }
 
         public static IEnumerable<string> Achievements => Achieved;
 

@@ -274,6 +274,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             transform.Walk(includeInactive).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 
+        public T[] GetComponentsInParent<T>()
+        {
+            var found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                found.AddRange(t.gameObject.GetComponents<T>());
+            }
+
+            return found.ToArray();
+        }
+
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)

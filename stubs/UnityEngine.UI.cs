@@ -331,7 +331,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    /// <summary>A drag along the slider moves its value in proportion to its width.</summary>
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float>
@@ -378,6 +379,23 @@ namespace UnityEngine.UI
             get => m_OnValueChanged;
             set => m_OnValueChanged = value;
         }
+
+        private float _dragged;
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (!IsInteractable())
+            {
+                return;
+            }
+
+            _dragged += eventData.delta.x / Mathf.Max(rectTransform.rect.width, 1) * (m_MaxValue - m_MinValue);
+            float whole = (float)System.Math.Truncate(_dragged);
+            _dragged -= whole;
+            value = m_Value + whole;
+        }
+
+        private RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class Toggle : Selectable, IPointerClickHandler

@@ -23,6 +23,25 @@ namespace Game.Tests
             return host;
         }
 
+        /// <summary>Carries out the host's commands, one to a line.</summary>
+        protected static void Run(GameHost host, string commands)
+        {
+            foreach (string line in commands.Split('\n'))
+            {
+                host.Execute(line);
+            }
+        }
+
+        /// <summary>A first launch, played to the first raid, so that the next launch opens the main menu.</summary>
+        protected GameHost LaunchTwice()
+        {
+            Run(Boot(), "wait 10");
+            GameHost host = NewHost();
+            host.Start();
+            Run(host, "wait 12");
+            return host;
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(DataPath))
