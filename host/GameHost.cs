@@ -107,7 +107,10 @@ namespace Host
             }
         }
 
-        /// <summary>The active objects that show text or take clicks, indented by hierarchy, under the screens and menus on the canvas.</summary>
+        /// <summary>
+        /// The active objects that show text, a picture (as &lt;sprite&gt;) or take clicks, indented by
+        /// hierarchy, under the screens and menus on the canvas.
+        /// </summary>
         public string Screen()
         {
             var text = new StringBuilder();
@@ -127,19 +130,27 @@ namespace Host
             }
 
             TMP_Text label = t.GetComponent<TMP_Text>();
+            string shown = label != null && Visible(label) && !string.IsNullOrEmpty(label.text) ? label.text : null;
             bool clickable = Clickable(t.gameObject);
             bool onCanvas = t.parent != null && t.parent.GetComponent<Canvas>() != null;
-            if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) || clickable || onCanvas)
+            string sprite = Sprite(t);
+            if (shown != null || clickable || onCanvas || sprite != null && !UnderClickable(t) && !OverClickable(t))
             {
-                Selectable selectable = t.GetComponent<Selectable>();
                 text.Append(new string(' ', depth * 2)).Append(t.name).Append(Index(t));
-                if (label != null && !string.IsNullOrEmpty(label.text))
+                string pictures = clickable ? string.Join(" ", Pictures(t)) : sprite;
+                if (!string.IsNullOrEmpty(pictures))
                 {
-                    text.Append(": \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+                    text.Append(" <").Append(pictures).Append('>');
+                }
+
+                if (shown != null)
+                {
+                    text.Append(": \"").Append(shown.Replace("\n", "\\n")).Append('"');
                 }
 
                 if (clickable)
                 {
+                    Selectable selectable = t.GetComponent<Selectable>();
                     text.Append(selectable != null && !selectable.interactable || Blocked(t) ? " [click, disabled]" : " [click]");
                 }
 
@@ -151,6 +162,68 @@ namespace Host
             {
                 Describe(child, depth, text);
             }
+        }
+
+        /// <summary>A graphic shows when it and the canvas groups over it are not transparent.</summary>
+        private static bool Visible(Graphic g) => g.enabled && g.color.a > 0 && g.GetComponentsInParent<CanvasGroup>().All(c => c.alpha > 0);
+
+        /// <summary>The sprite an image shows, unless it is a blank placeholder.</summary>
+        private static string Sprite(Transform t)
+        {
+            Image image = t.GetComponent<Image>();
+            return image != null && Visible(image) && image.sprite != null && !Prefabs.IsPlaceholder(image.sprite) ? image.sprite.name : null;
+        }
+
+        private static bool OverClickable(Transform t) =>
+            ActiveTransforms().Any(c => c != t && Clickable(c.gameObject) && Screen(c) == Screen(t) && Inside(WorldRect((RectTransform)t), WorldRect((RectTransform)c)));
+
+        private static bool UnderClickable(Transform t)
+        {
+            for (Transform p = t; p != null; p = p.parent)
+            {
+                if (Clickable(p.gameObject))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// What a clickable object shows: its own pictures, then those drawn over its rect from
+        /// elsewhere in the hierarchy, as a map's room shows its content.
+        /// </summary>
+        private static IEnumerable<string> Pictures(Transform t)
+        {
+            IEnumerable<string> own = t.GetComponentsInChildren<Transform>().Where(c => !Clickable(c.gameObject) || c == t).Select(Sprite);
+            Rect area = WorldRect((RectTransform)t);
+            Transform screen = Screen(t);
+            IEnumerable<string> over = ActiveTransforms()
+                .Where(c => !c.IsChildOf(t) && Screen(c) == screen && !UnderClickable(c) && Inside(WorldRect((RectTransform)c), area))
+                .Select(Sprite);
+            return own.Concat(over).Where(x => x != null).Distinct();
+        }
+
+        /// <summary>The screen or menu on the canvas that holds the object.</summary>
+        private static Transform Screen(Transform t)
+        {
+            while (t.parent != null && t.parent.GetComponent<Canvas>() == null)
+            {
+                t = t.parent;
+            }
+
+            return t;
+        }
+
+        private static bool Inside(Rect inner, Rect outer) =>
+            inner.xMin >= outer.xMin - 0.5f && inner.xMax <= outer.xMax + 0.5f && inner.yMin >= outer.yMin - 0.5f && inner.yMax <= outer.yMax + 0.5f;
+
+        private static Rect WorldRect(RectTransform t)
+        {
+            Vector3 a = t.TransformPoint(new Vector3(t.rect.xMin, t.rect.yMin));
+            Vector3 b = t.TransformPoint(new Vector3(t.rect.xMax, t.rect.yMax));
+            return Rect.MinMaxRect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.x, b.x), Math.Max(a.y, b.y));
         }
 
         private static bool Clickable(GameObject go) =>

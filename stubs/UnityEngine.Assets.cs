@@ -88,6 +88,10 @@ namespace UnityEngine
     public static class Prefabs
     {
         private const int MaxDepth = 3;
+        private static readonly HashSet<Object> Placeholders = new HashSet<Object>();
+
+        /// <summary>True for a blank asset that stands where a scene or prefab file would have named one.</summary>
+        public static bool IsPlaceholder(Object asset) => Placeholders.Contains(asset);
         private static readonly Assembly StubAssembly = typeof(Object).Assembly;
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
 
@@ -212,6 +216,7 @@ namespace UnityEngine
             {
                 var asset = (Object)Activator.CreateInstance(type, true);
                 asset.name = name;
+                Placeholders.Add(asset);
                 return asset;
             }
 

@@ -250,8 +250,13 @@ namespace UnityEngine.UI
             set => m_FillAmount = Mathf.Clamp01(value);
         }
 
+        /// <summary>The sprite's own size; art is missing here, and a blank sprite is 32 by 32.</summary>
         public void SetNativeSize()
         {
+            if (m_Sprite != null)
+            {
+                rectTransform.sizeDelta = new Vector2(32, 32);
+            }
         }
     }
 
