@@ -73,7 +73,6 @@ namespace Host
                         break;
                     case "click":
                         Click(words[1], words.Length > 2 ? words[2] : "left");
-                        Frames(1);
                         break;
                     case "drag":
                         Drag(words[1], Number(words[2]), Number(words[3]));
@@ -283,12 +282,14 @@ namespace Host
         /// <summary>A canvas group that blocks no raycasts keeps the pointer off everything under it.</summary>
         private static bool Blocked(Transform t) => t.GetComponentsInParent<CanvasGroup>().Any(g => !g.blocksRaycasts);
 
-        public void Click(string path, string button = "left")
+        public void Click(string path, string button = "left") => Click(Find(path), button);
+
+        /// <summary>Clicks the object: its pointer-down, pointer-up and click handlers, then the frame runs on.</summary>
+        public void Click(GameObject target, string button = "left")
         {
-            GameObject target = Find(path);
             if (Blocked(target.transform))
             {
-                Console.WriteLine($"host: {path} takes no clicks now");
+                Console.WriteLine($"host: {target.name} takes no clicks now");
                 return;
             }
 
@@ -297,6 +298,7 @@ namespace Host
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+            Frames(1);
         }
 
         public void Drag(string path, float dx, float dy)

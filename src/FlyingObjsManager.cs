@@ -144,5 +144,23 @@ namespace AlvoRo
 		{
 			return !x.IsUsing;
 		}
+
+		/// <summary>
+		/// A free pooled object, or a new copy of the prefab here, whose end is checked for the
+		/// last running animation. The caller activates it.
+		/// </summary>
+		private T GetObj<T>(T prefab, List<T> pool) where T : CommonFxFlying
+		{
+			T free = pool.FirstOrDefault(IsFree);
+			if (free != null)
+			{
+				return free;
+			}
+
+			T created = Instantiate(prefab, _transform, false);
+			created.Done += Check;
+			pool.Add(created);
+			return created;
+		}
 	}
 }

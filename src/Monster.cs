@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace AlvoRo
@@ -9,8 +11,6 @@ namespace AlvoRo
     public class Monster
     {
         [JsonProperty] public MonsterType Type { get; private set; }
-
-        [JsonProperty] public MonsterFamily Family { get; private set; }
 
         [JsonProperty] public int Health { get; private set; }
 
@@ -47,6 +47,10 @@ namespace AlvoRo
 
         public bool HasResist(AmmoType type) => Resists.Contains(type);
 
-        public static MonsterFamily GetFamily(MonsterType type) => SingletonSettings<Monsters>.Instance[type].Family;
+        /// <summary>
+        /// The family that the type's name begins with, as Ghost for GhostArmored.
+        /// </summary>
+        public static MonsterFamily GetFamily(MonsterType type) =>
+            Enum.GetValues(typeof(MonsterFamily)).Cast<MonsterFamily>().FirstOrDefault(f => type.ToString().StartsWith(f.ToString().TrimEnd('s')));
     }
 }

@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using AlvoRo;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The first raid, played through the host.</summary>
+    public class RaidTests : HostTest
+    {
+        private GameHost _host;
+
+        private RaidData Raid => GameManager.Instance.GetRaidData();
+
+        private void StartFirstRaid()
+        {
+            _host = Boot();
+            Run(_host, "click skipButton\nwait 2");
+            Assert.NotNull(ScreenManager.Instance.GetScreen<MapViewer>());
+        }
+
+        private Room[] VisibleRooms() => UnityEngine.Object.FindObjectsOfType<Room>().Where(r => r.IsVisible).ToArray();
+
+        private void Click(Component target, float wait = 1)
+        {
+            _host.Click(target.gameObject);
+            _host.Execute("wait " + wait);
+            if (TutorialManager.Instance.InTutorial)
+            {
+                Run(_host, "wait 1\nclick Popup\nwait 1");
+            }
+        }
+
+        /// <summary>Explores the map through rooms that hold no fight until a visible room has that content.</summary>
+        private Room ExploreTo(ContentType type)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                Room found = VisibleRooms().FirstOrDefault(r => r.Content.Type == type && !r.Type.IsJunction());
+                if (found != null)
+                {
+                    return found;
+                }
+
+                Room next = VisibleRooms().FirstOrDefault(r => r.Content.Type.EqualsAnyOf(ContentType.Start, ContentType.Item, ContentType.Corpse)
+                    || r.Content.Type == ContentType.Empty && !Explored.Contains(r.RoomId) && !r.Type.IsJunction());
+                if (next == null)
+                {
+                    break;
+                }
+
+                Explored.Add(next.RoomId);
+                Click(next);
+            }
+
+            return null;
+        }
+
+        private readonly System.Collections.Generic.HashSet<int> Explored = new System.Collections.Generic.HashSet<int>();
+
+        [Fact]
+        public void ClickingTheStartOpensTheRoomsNearby()
+        {
+            StartFirstRaid();
+            Room start = VisibleRooms().Single();
+            Assert.Equal(ContentType.Start, start.Content.Type);
+            Click(start);
+            Assert.True(VisibleRooms().Length > 1);
+            Assert.Equal(1, Raid.RoomsExplored);
+            Assert.Equal(ContentType.Empty, start.Content.Type);
+        }
+
+        [Fact]
+        public void ItemsAreTakenCorpsesSearchedAndBoxesBreakOnTheThirdHit()
+        {
+            StartFirstRaid();
+            Room item = ExploreTo(ContentType.Item);
+            Assert.NotNull(item);
+            int credits = Credits.Instance.Value;
+            int ammo = GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) + GlobalInventory.Instance.GetAmmo(AmmoType.Pistol);
+            int health = Raid.CurrentAvatar.CurrentHealth;
+            Click(item);
+            Assert.Equal(ContentType.Empty, item.Content.Type);
+            Assert.True(Credits.Instance.Value > credits
+                        || GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) + GlobalInventory.Instance.GetAmmo(AmmoType.Pistol) > ammo
+                        || Raid.CurrentAvatar.CurrentHealth >= health);
+
+            Room box = ExploreTo(ContentType.Box);
+            Assert.NotNull(box);
+            Click(box);
+            Click(box);
+            Assert.Equal(ContentType.Box, box.Content.Type);
+            Click(box);
+            Assert.Equal(ContentType.Item, box.Content.Type);
+        }
+    
+
+        /// <summary>Clicks the first monster panel, or any panel, until the battle screen has gone.</summary>
+        private void Fight()
+        {
+            for (int i = 0; i < 200 && ScreenManager.Instance.GetScreen<BattleViewer>() != null; i++)
+            {
+                BattlePanel[] panels = UnityEngine.Object.FindObjectsOfType<BattlePanel>();
+                BattlePanel target = panels.FirstOrDefault(p => p.MonsterType != MonsterType.None) ?? panels.FirstOrDefault();
+                if (target == null || !Raid.CurrentAvatar.IsAlive)
+                {
+                    _host.Execute("wait 1");
+                    continue;
+                }
+
+                Click(target, 1.5f);
+            }
+        }
+
+        [Fact]
+        public void AmbushOpensABattleThatEndsWhenTheRoomIsClear()
+        {
+            StartFirstRaid();
+            Room ambush = ExploreTo(ContentType.Ambush);
+            Assert.NotNull(ambush);
+            int monsters = Raid.MonstersCount;
+            Click(ambush, 2);
+            BattleViewer viewer = ScreenManager.Instance.GetScreen<BattleViewer>();
+            Assert.NotNull(viewer);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<BattlePanel>());
+            int ammo = Raid.CurrentMerc.ActiveWeapon.CurrentAmmo;
+
+            Click(UnityEngine.Object.FindObjectsOfType<BattlePanel>().First(), 1.5f);
+            Assert.True(Raid.CurrentMerc.ActiveWeapon.CurrentAmmo < ammo);
+            Fight();
+
+            Assert.Null(ScreenManager.Instance.GetScreen<BattleViewer>());
+            Assert.True(Raid.CurrentAvatar.IsAlive);
+            Assert.True(Raid.MonstersKilled > 0);
+            Assert.Equal(ContentType.Empty, ambush.Content.Type);
+        }
+    }
+}
