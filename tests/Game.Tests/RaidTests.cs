@@ -33,7 +33,7 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>Explores the map through rooms that hold no fight until a visible room has that content.</summary>
+        /// <summary>Explores the map, fighting through ambushes only where nothing else is left, until a visible room has that content.</summary>
         private Room ExploreTo(ContentType type)
         {
             for (int i = 0; i < 60; i++)
@@ -48,7 +48,15 @@ namespace Game.Tests
                     || r.Content.Type == ContentType.Empty && !Explored.Contains(r.RoomId) && !r.Type.IsJunction());
                 if (next == null)
                 {
-                    break;
+                    Room ambush = VisibleRooms().FirstOrDefault(r => r.Content.Type == ContentType.Ambush);
+                    if (ambush == null)
+                    {
+                        break;
+                    }
+
+                    Click(ambush, 2);
+                    Fight();
+                    continue;
                 }
 
                 Explored.Add(next.RoomId);
