@@ -144,5 +144,46 @@ namespace Game.Tests
             Assert.True(Raid.MonstersKilled > 0);
             Assert.Equal(ContentType.Empty, ambush.Content.Type);
         }
+    
+
+        [Fact]
+        public void FinishOpensLevelCompleteWhoseRewardAndContinueReturnToTheWorldMapWithTheRaidPassed()
+        {
+            StartFirstRaid();
+            Room finish = ExploreTo(ContentType.Finish);
+            Assert.NotNull(finish);
+            int credits = Credits.Instance.Value;
+            int boxes = GlobalInventory.Instance.GoldBoxes;
+            Click(finish, 4);
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<LevelCompleteMenu>());
+            Assert.Contains("Sector cleared", _host.Screen());
+
+            Run(_host, "wait 3\nclick Continue\nwait 6");
+            Assert.Contains("Pick a reward", _host.Screen());
+            Run(_host, "click Slot2\nwait 4");
+            Assert.True(Credits.Instance.Value > credits || GlobalInventory.Instance.GoldBoxes > boxes
+                        || GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) > 60);
+            Run(_host, "click Continue\nwait 3");
+
+            Assert.Null(MenuManager.Instance.GetOpenedMenu<LevelCompleteMenu>());
+            Assert.NotNull(ScreenManager.Instance.GetScreen<WorldMapScreen>());
+            Run(_host, "wait 4");
+            Assert.Equal(2, PlayerProgressManager.Instance.CurrentRaidId);
+        }
+
+        [Fact]
+        public void HoldingLEscapesIntoGameOverWhoseCloseReturnsToTheWorldMap()
+        {
+            StartFirstRaid();
+            Click(VisibleRooms().Single());
+            Run(_host, "hold L 3.2\nwait 3");
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<GameOverMenu>());
+            Assert.Contains("You are dead", _host.Screen());
+            Run(_host, "wait 4\nclick Continue\nwait 1");
+            Assert.Null(MenuManager.Instance.GetOpenedMenu<GameOverMenu>());
+            Assert.NotNull(ScreenManager.Instance.GetScreen<WorldMapScreen>());
+            Assert.Equal(1, PlayerProgressManager.Instance.CurrentRaidId);
+            Assert.Equal(149, HeartController.Instance.Heart);
+        }
     }
 }
