@@ -868,7 +868,7 @@ namespace UnityEngine
 
         private static void CheckTriggers()
         {
-            Collider2D[] colliders = Object.FindObjectsOfType<Collider2D>();
+            Collider2D[] colliders = Behaviours.OfType<Collider2D>().Where(c => c.Live).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Length; i++)
             {

@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         /// <summary>Explores the map, fighting through ambushes only where nothing else is left, until a visible room has that content.</summary>
-        private Room ExploreTo(ContentType type)
+        private Room ExploreTo(ContentType type, params ContentType[] keep)
         {
             for (int i = 0; i < 60; i++)
             {
@@ -44,8 +44,9 @@ namespace Game.Tests
                     return found;
                 }
 
-                Room next = VisibleRooms().FirstOrDefault(r => r.Content.Type.EqualsAnyOf(ContentType.Start, ContentType.Item, ContentType.Corpse)
-                    || r.Content.Type == ContentType.Empty && !Explored.Contains(r.RoomId) && !r.Type.IsJunction());
+                Room next = VisibleRooms().FirstOrDefault(r => !keep.Contains(r.Content.Type) &&
+                    (r.Content.Type.EqualsAnyOf(ContentType.Start, ContentType.Item, ContentType.Corpse, ContentType.Box)
+                     || r.Content.Type == ContentType.Empty && !Explored.Contains(r.RoomId) && !r.Type.IsJunction()));
                 if (next == null)
                 {
                     Room ambush = VisibleRooms().FirstOrDefault(r => r.Content.Type == ContentType.Ambush);
@@ -81,19 +82,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ItemsAreTakenCorpsesSearchedAndBoxesBreakOnTheThirdHit()
+        public void CorpsesAreSearchedBoxesBreakOnTheThirdHitAndItemsAreTaken()
         {
             StartFirstRaid();
-            Room item = ExploreTo(ContentType.Item);
-            Assert.NotNull(item);
-            int credits = Credits.Instance.Value;
-            int ammo = GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) + GlobalInventory.Instance.GetAmmo(AmmoType.Pistol);
-            int health = Raid.CurrentAvatar.CurrentHealth;
-            Click(item);
-            Assert.Equal(ContentType.Empty, item.Content.Type);
-            Assert.True(Credits.Instance.Value > credits
-                        || GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) + GlobalInventory.Instance.GetAmmo(AmmoType.Pistol) > ammo
-                        || Raid.CurrentAvatar.CurrentHealth >= health);
+            Room corpse = ExploreTo(ContentType.Corpse, ContentType.Box);
+            Assert.NotNull(corpse);
+            int searched = StatSearches();
+            Click(corpse);
+            Assert.Equal(ContentType.Item, corpse.Content.Type);
+            Assert.Equal(searched + 1, StatSearches());
 
             Room box = ExploreTo(ContentType.Box);
             Assert.NotNull(box);
@@ -102,8 +99,21 @@ namespace Game.Tests
             Assert.Equal(ContentType.Box, box.Content.Type);
             Click(box);
             Assert.Equal(ContentType.Item, box.Content.Type);
+
+            int explored = Raid.RoomsExplored;
+            int credits = Credits.Instance.Value;
+            int ammo = GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) + GlobalInventory.Instance.GetAmmo(AmmoType.Pistol);
+            Raid.CurrentAvatar.DecreaseHealth(10);
+            int health = Raid.CurrentAvatar.CurrentHealth;
+            Click(box);
+            Assert.Equal(ContentType.Empty, box.Content.Type);
+            Assert.Equal(explored + 1, Raid.RoomsExplored);
+            Assert.True(Credits.Instance.Value > credits
+                        || GlobalInventory.Instance.GetAmmo(AmmoType.Rifle) + GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun) + GlobalInventory.Instance.GetAmmo(AmmoType.Pistol) > ammo
+                        || Raid.CurrentAvatar.CurrentHealth > health);
         }
-    
+
+        private static int StatSearches() => SteamAchievements.Instance.SteamStats[SteamStat.SearchedCorpses];
 
         /// <summary>Clicks the first monster panel, or any panel, until the battle screen has gone.</summary>
         private void Fight()
@@ -112,7 +122,12 @@ namespace Game.Tests
             {
                 BattlePanel[] panels = UnityEngine.Object.FindObjectsOfType<BattlePanel>();
                 BattlePanel target = panels.FirstOrDefault(p => p.MonsterType != MonsterType.None) ?? panels.FirstOrDefault();
-                if (target == null || !Raid.CurrentAvatar.IsAlive)
+                if (!Raid.CurrentAvatar.IsAlive)
+                {
+                    return;
+                }
+
+                if (target == null)
                 {
                     _host.Execute("wait 1");
                     continue;
