@@ -18,7 +18,9 @@ namespace Host
 
         public GameHost(string dataPath)
         {
+            // A new run of the game: no objects, and no world map data kept from a run before.
             Engine.Reset();
+            AlvoRo.WorldMapData.DestroyInstance();
             Application.persistentDataPath = dataPath;
             SceneBuilder.Register();
         }
