@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using Xunit;
 
@@ -31,6 +32,10 @@ namespace Game.Tests
                 host.Execute(line);
             }
         }
+
+        /// <summary>The screen's line for the first object of that name.</summary>
+        protected static string Line(GameHost host, string name) =>
+            host.Screen().Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(name + " ") || l.StartsWith(name + ":")) ?? "";
 
         /// <summary>A first launch, played to the first raid, so that the next launch opens the main menu.</summary>
         protected GameHost LaunchTwice()

@@ -14,10 +14,11 @@ namespace Game.Tests
 
         private RaidData Raid => GameManager.Instance.GetRaidData();
 
-        private void StartFirstRaid()
+        /// <summary>The first raid, its map drawn from the seed.</summary>
+        private void StartFirstRaid(int seed = 0)
         {
             _host = Boot();
-            Run(_host, "click skipButton\nwait 2");
+            Run(_host, $"seed {seed}\nclick skipButton\nwait 2");
             Assert.NotNull(ScreenManager.Instance.GetScreen<MapViewer>());
         }
 
@@ -84,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void CorpsesAreSearchedBoxesBreakOnTheThirdHitAndItemsAreTaken()
         {
-            StartFirstRaid();
+            StartFirstRaid(3);
             Room corpse = ExploreTo(ContentType.Corpse, ContentType.Box);
             Assert.NotNull(corpse);
             int searched = StatSearches();
@@ -164,7 +165,7 @@ namespace Game.Tests
         [Fact]
         public void FinishOpensLevelCompleteWhoseRewardAndContinueReturnToTheWorldMapWithTheRaidPassed()
         {
-            StartFirstRaid();
+            StartFirstRaid(16);
             Room finish = ExploreTo(ContentType.Finish);
             Assert.NotNull(finish);
             int credits = Credits.Instance.Value;
@@ -199,6 +200,54 @@ namespace Game.Tests
             Assert.NotNull(ScreenManager.Instance.GetScreen<WorldMapScreen>());
             Assert.Equal(1, PlayerProgressManager.Instance.CurrentRaidId);
             Assert.Equal(149, HeartController.Instance.Heart);
+        }
+    
+
+        [Fact]
+        public void TerminalSellsForCreditsOrClosesUnused()
+        {
+            StartFirstRaid(2);
+            Room terminal = ExploreTo(ContentType.HealTerminal);
+            Assert.NotNull(terminal);
+            Credits.Instance.Value = 0;
+            Click(terminal);
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<TerminalMenu>());
+            Assert.EndsWith("[click, disabled]", Line(_host, "Buy"));
+            Run(_host, "click Window/Back\nwait 1");
+            Assert.Null(MenuManager.Instance.GetOpenedMenu<TerminalMenu>());
+            Assert.NotEqual(ContentType.Empty, terminal.Content.Type);
+
+            Credits.Instance.Value = 1000;
+            Raid.CurrentAvatar.DecreaseHealth(30);
+            Click(terminal);
+            Run(_host, "key Enter\nwait 2");
+            Assert.Null(MenuManager.Instance.GetOpenedMenu<TerminalMenu>());
+            Assert.Equal(ContentType.Empty, terminal.Content.Type);
+            Assert.True(Credits.Instance.Value < 1000);
+            Assert.Equal(Raid.CurrentAvatar.MaxHealth, Raid.CurrentAvatar.CurrentHealth);
+        }
+
+        [Fact]
+        public void RaidWithAMapEventOpensItsPopupWhichOkCloses()
+        {
+            StartFirstRaid();
+            Run(_host, "hold L 3.2\nwait 6");
+            PlayerProgressManager.Instance.CurrentRaidId = 40;
+            RaidData raid;
+            do
+            {
+                raid = RaidData.Generate(false);
+            }
+            while (raid.CurrentMapEvent != MapEvent.Carnage);
+
+            GameManager.Instance.InitSession(raid);
+            LoadingScreen.Instance.Play();
+            GameManager.Instance.StartSession();
+            Run(_host, "wait 3");
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<MapEventMenu>());
+            Assert.Contains("Carnage: monsters in every room", _host.Screen());
+            Run(_host, "click Window/OK\nwait 1");
+            Assert.Null(MenuManager.Instance.GetOpenedMenu<MapEventMenu>());
         }
     }
 }

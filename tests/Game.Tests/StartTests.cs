@@ -93,7 +93,7 @@ namespace Game.Tests
             GameHost host = LaunchTwice();
             Run(host, "click Settings\nwait 0.5\nclick Speedrun");
             Assert.False(SettingsManager.SpeedrunEnabled);
-            Assert.Contains("Speedrun [click, disabled]", host.Screen());
+            Assert.EndsWith("[click, disabled]", Line(host, "Speedrun"));
 
             PlayerProgressManager.Instance.TimesReachedSpaceship = 1;
             Run(host, "key Esc\nclick Settings\nwait 0.5\nclick Speedrun\ndrag SettingsMenu/Window/Speed 25 0");
@@ -149,9 +149,9 @@ namespace Game.Tests
             {
                 GameHost host = Boot();
                 Run(host, "key F7");
-                Assert.Contains("ResetStats [click]", host.Screen());
+                Assert.EndsWith("[click]", Line(host, "ResetStats"));
                 Run(host, "key F7");
-                Assert.Contains("ResetStats [click, disabled]", host.Screen());
+                Assert.EndsWith("[click, disabled]", Line(host, "ResetStats"));
             }
             finally
             {
