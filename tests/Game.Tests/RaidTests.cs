@@ -249,5 +249,134 @@ namespace Game.Tests
             Run(_host, "click Window/OK\nwait 1");
             Assert.Null(MenuManager.Instance.GetOpenedMenu<MapEventMenu>());
         }
+    
+
+        [Fact]
+        public void WeaponKeysPerkAndMonsterInfoWorkInBattle()
+        {
+            StartFirstRaid(0);
+            Room ambush = ExploreTo(ContentType.Ambush);
+            Click(ambush, 2);
+            Mercenary merc = Raid.CurrentMerc;
+            Assert.Same(merc.MainWeapon, merc.ActiveWeapon);
+
+            Run(_host, "key E");
+            Assert.Same(merc.SecondaryWeapon, merc.ActiveWeapon);
+            Run(_host, "key 1");
+            Assert.Same(merc.MainWeapon, merc.ActiveWeapon);
+            Run(_host, "key 2");
+            Assert.Same(merc.SecondaryWeapon, merc.ActiveWeapon);
+            Run(_host, "click normalStateButton");
+            Assert.Same(merc.MainWeapon, merc.ActiveWeapon);
+
+            Run(_host, "key Space\nwait 1.5");
+            int loaded = merc.MainWeapon.CurrentAmmo;
+            Assert.True(loaded < merc.MainWeapon.AmmoCapacity);
+            Run(_host, "key Tab\nwait 1.5");
+            Assert.Equal(merc.MainWeapon.AmmoCapacity, merc.MainWeapon.CurrentAmmo);
+
+            Run(_host, "click Info#1\nwait 0.5");
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<MonsterInfoMenu>());
+            MonsterInfoMenu info = MenuManager.Instance.GetOpenedMenu<MonsterInfoMenu>();
+            Assert.Equal($"Name: \"{LocalizationManager.Instance.Get("monster." + info.Monster.Type.ToString().ToLower())}\"", Line(_host, "Name"));
+            Run(_host, "key Esc\nwait 0.5");
+
+            Fight();
+            Assert.True(Raid.CanUsePerk);
+        }
+
+        [Fact]
+        public void MapPansWithTheKeysAndSpaceClicksAtTheCursor()
+        {
+            StartFirstRaid(0);
+            Room start = VisibleRooms().Single();
+            RectTransform content = start.transform.parent.parent as RectTransform;
+            Vector2 before = content.anchoredPosition;
+            Run(_host, "hold D 1");
+            Assert.True(content.anchoredPosition.x < before.x - 400);
+            Run(_host, "hold W 0.5\nhold LeftArrow 1");
+            Assert.True(content.anchoredPosition.y < before.y);
+
+            Input.mousePosition = start.transform.position;
+            Run(_host, "key Space\nwait 1");
+            Assert.Equal(ContentType.Empty, start.Content.Type);
+            Assert.True(VisibleRooms().Length > 1);
+        }
+
+        [Fact]
+        public void FinishPaysTheGatheredCreditsAgainForEachOfAllKilledAndAllExplored()
+        {
+            StartFirstRaid(16);
+            Room finish = ExploreTo(ContentType.Finish);
+            Raid.IncreaseMoneyGathered(50);
+            for (int i = Raid.MonstersKilled; i < Raid.MonstersCount; i++)
+            {
+                Raid.IncreaseMonsterKills();
+            }
+
+            int credits = Credits.Instance.Value;
+            Click(finish, 2);
+            Assert.Equal(credits + 50, Credits.Instance.Value);
+            Assert.Equal(100, Raid.MoneyGathered);
+            Assert.Equal(150, Raid.MoneyMaxCanGather);
+        }
+
+        [Fact]
+        public void FarmDefeatLowersTheFarmLevelNoFurtherThanItsMinimum()
+        {
+            StartFirstRaid(0);
+            Run(_host, "hold L 3.2\nwait 6\nclick Continue\nwait 4");
+            MenuManager.Instance.CloseMenu<MainMenu>();
+            PlayerProgressManager.Instance.CurrentFarmRaidId = 40;
+            GameManager.Instance.InitSession(RaidData.Generate(true));
+            GameManager.Instance.StartSession();
+            Run(_host, "wait 1\nhold L 3.2\nwait 3");
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<GameOverMenu>());
+            Assert.Equal(30, PlayerProgressManager.Instance.CurrentFarmRaidId);
+
+            Run(_host, "wait 4\nclick Continue\nwait 4");
+            MenuManager.Instance.CloseMenu<MainMenu>();
+            PlayerProgressManager.Instance.CurrentFarmRaidId = 21;
+            GameManager.Instance.InitSession(RaidData.Generate(true));
+            GameManager.Instance.StartSession();
+            Run(_host, "wait 1\nhold L 3.2\nwait 3");
+            Assert.Equal(20, PlayerProgressManager.Instance.CurrentFarmRaidId);
+        }
+    
+
+        [Fact]
+        public void TutorialPopupShowsOnceAndIsClickedAway()
+        {
+            StartFirstRaid(0);
+            _host.Click(VisibleRooms().Single().gameObject);
+            Run(_host, "wait 2");
+            Assert.True(TutorialManager.Instance.InTutorial);
+            Assert.Equal("Text: \"Click a room next to you to explore it.\"", Line(_host, "Text"));
+
+            Run(_host, "click Popup\nwait 1");
+            Assert.False(TutorialManager.Instance.InTutorial);
+            Assert.Equal(1, PlayerPrefs.GetInt("tutorial_1"));
+            Assert.False(TutorialManager.CanShowTutorial("tutorial_1"));
+        }
+
+        [Fact]
+        public void CursorTakesTheModeOfWhatThePointerIsOver()
+        {
+            StartFirstRaid(2);
+            Room terminal = ExploreTo(ContentType.HealTerminal);
+            Credits.Instance.Value = 0;
+            Click(terminal);
+            Assert.Equal("normalCursor", Cursor.Current.name);
+
+            Run(_host, "click Window/Buy");
+            Assert.Equal("unavailableCursor", Cursor.Current.name);
+            Credits.Instance.Value = 500;
+            Run(_host, "key Esc\nwait 0.5");
+            Click(terminal);
+            Run(_host, "click Window/Description");
+            Assert.Equal("normalCursor", Cursor.Current.name);
+            Run(_host, "click Window/Buy\nwait 0.5");
+            Assert.Equal("normalCursor", Cursor.Current.name);
+        }
     }
 }
