@@ -74,10 +74,11 @@ namespace Host
                         Frames(1);
                         break;
                     case "click":
-                        Click(words[1], words.Length > 2 ? words[2] : "left");
+                        bool button = words.Length > 2 && Buttons.Contains(words[words.Length - 1].ToLowerInvariant());
+                        Click(string.Join(" ", words.Skip(1).Take(words.Length - (button ? 2 : 1))), button ? words[words.Length - 1] : "left");
                         break;
                     case "drag":
-                        Drag(words[1], Number(words[2]), Number(words[3]));
+                        Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
                         break;
                     case "screen":
                         Console.Write(Screen());
@@ -131,7 +132,9 @@ namespace Host
             }
 
             TMP_Text label = t.GetComponent<TMP_Text>();
-            string shown = label != null && Visible(label) && !string.IsNullOrEmpty(label.text) ? label.text : null;
+            string shown = label != null && Visible(label) && !string.IsNullOrEmpty(label.text) && label.maxVisibleCharacters > 0
+                ? label.text.Substring(0, Math.Min(label.text.Length, label.maxVisibleCharacters))
+                : null;
             bool clickable = Clickable(t.gameObject);
             bool onCanvas = t.parent != null && t.parent.GetComponent<Canvas>() != null;
             string sprite = Sprite(t);
@@ -364,6 +367,8 @@ namespace Host
                 pointerPress = target
             };
         }
+
+        private static readonly string[] Buttons = { "left", "right", "middle" };
 
         private static readonly Dictionary<string, KeyCode> Aliases = new Dictionary<string, KeyCode>(StringComparer.OrdinalIgnoreCase)
         {
