@@ -55,8 +55,18 @@ namespace Host
             }
         }
 
-        /// <summary>Registers the builder, so that SceneManager.LoadScene builds the scene again.</summary>
-        public static void Register() => SceneManager.SceneBuilder = Build;
+        /// <summary>The world map's layer: its nodes, icon and decorations meet the wave, not each other.</summary>
+        public const int WorldMapLayer = 8;
+
+        /// <summary>
+        /// Registers the builder, so that SceneManager.LoadScene builds the scene again, and sets the
+        /// project's layer collisions.
+        /// </summary>
+        public static void Register()
+        {
+            SceneManager.SceneBuilder = Build;
+            Physics2D.IgnoreLayerCollision(WorldMapLayer, WorldMapLayer);
+        }
 
         /// <summary>
         /// A root object, from its scene data "Scene/&lt;name&gt;" where the scene sets values or

@@ -289,6 +289,7 @@ namespace UnityEngine
             var go = new GameObject((string)node["name"] ?? "Prefab", parent, true);
             go.ActiveSelf = (bool?)node["active"] ?? true;
             go.tag = (string)node["tag"] ?? go.tag;
+            go.layer = (int?)node["layer"] ?? 0;
             if (node["components"] is JObject components)
             {
                 foreach (JProperty p in components.Properties())
@@ -451,7 +452,8 @@ namespace UnityEngine
             var go = new GameObject(parent == null ? src.name + "(Clone)" : src.name, parent, true)
             {
                 ActiveSelf = src.ActiveSelf,
-                tag = src.tag
+                tag = src.tag,
+                layer = src.layer
             };
             var st = (RectTransform)src.transform;
             var dt = (RectTransform)go.transform;

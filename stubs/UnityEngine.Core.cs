@@ -145,6 +145,8 @@ namespace UnityEngine
 
         public string tag = "Untagged";
 
+        public int layer;
+
         public GameObject() : this("New Game Object")
         {
         }
@@ -589,10 +591,23 @@ namespace UnityEngine
             }
         }
 
-        public Rect rect => new Rect(-pivot.x * m_SizeDelta.x, -pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
+        /// <summary>The size is the anchors' share of the parent's size plus sizeDelta, as in Unity.</summary>
+        public Rect rect
+        {
+            get
+            {
+                Vector2 parentSize = Parent is RectTransform p ? p.rect.size : Vector2.zero;
+                Vector2 size = Vector2.Scale(anchorMax - anchorMin, parentSize) + m_SizeDelta;
+                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+            }
+        }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) =>
-            m_SizeDelta = axis == Axis.Horizontal ? new Vector2(size, m_SizeDelta.y) : new Vector2(m_SizeDelta.x, size);
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            Vector2 parentSize = Parent is RectTransform p ? p.rect.size : Vector2.zero;
+            Vector2 fromAnchors = Vector2.Scale(anchorMax - anchorMin, parentSize);
+            m_SizeDelta = axis == Axis.Horizontal ? new Vector2(size - fromAnchors.x, m_SizeDelta.y) : new Vector2(m_SizeDelta.x, size - fromAnchors.y);
+        }
 
         internal Rect WorldRect
         {
@@ -874,7 +889,8 @@ namespace UnityEngine
             {
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
-                    if (colliders[i].WorldRect.Overlaps(colliders[j].WorldRect))
+                    if (!Physics2D.GetIgnoreLayerCollision(colliders[i].gameObject.layer, colliders[j].gameObject.layer) &&
+                        colliders[i].WorldRect.Overlaps(colliders[j].WorldRect))
                     {
                         now.Add((colliders[i], colliders[j]));
                     }

@@ -593,6 +593,28 @@ namespace UnityEngine
         internal Rect WorldRect => ((RectTransform)transform).WorldRect;
     }
 
+    /// <summary>The layer collision matrix of the project's physics settings; every pair collides until told not to.</summary>
+    public static class Physics2D
+    {
+        private static readonly HashSet<(int, int)> Ignored = new HashSet<(int, int)>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                Ignored.Add((layer1, layer2));
+                Ignored.Add((layer2, layer1));
+            }
+            else
+            {
+                Ignored.Remove((layer1, layer2));
+                Ignored.Remove((layer2, layer1));
+            }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => Ignored.Contains((layer1, layer2));
+    }
+
     public sealed class BoxCollider2D : Collider2D
     {
     }

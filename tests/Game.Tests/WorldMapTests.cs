@@ -145,5 +145,55 @@ namespace Game.Tests
             Assert.NotNull(Object.FindObjectOfType<EndingScreen>());
             Assert.Null(ScreenManager.Instance.GetScreen<WorldMapScreen>());
         }
+    
+
+        [Fact]
+        public void WaveIntroducesItselfAfterTheDialogOfRaid7ThenTheRaidStarts()
+        {
+            OpenWorldMap(7);
+            Assert.Null(Object.FindObjectOfType<Wave>());
+            Run(_host, "key Enter\nwait 1");
+            for (int i = 0; i < 3; i++)
+            {
+                Run(_host, "wait 3\nkey Enter");
+            }
+
+            Run(_host, "click closeButton\nwait 1");
+            Assert.NotNull(Object.FindObjectOfType<Wave>());
+            Assert.True(PlayerProgressManager.Instance.WaveIntroStarted);
+            Run(_host, "wait 6");
+            Assert.True(PlayerProgressManager.Instance.WaveIntroFinished);
+            Assert.NotNull(ScreenManager.Instance.GetScreen<MapViewer>());
+        }
+
+        [Fact]
+        public void WaveDestroysTheNodesItReachesAndLosesTheGameAtTheIcon()
+        {
+            _host = LaunchTwice();
+            PlayerProfile.MainMenuSnown = true;
+            PlayerProgressManager.Instance.WaveIntroStarted = true;
+            PlayerProgressManager.Instance.WaveIntroFinished = true;
+            PlayerProgressManager.Instance.CurrentRaidId = 8;
+            PlayerProgressManager.Instance.WavePos = 950;
+            Run(_host, "click Play\nwait 2");
+            Assert.True(Node(6).IsDestructed);
+            Assert.False(Node(7).IsDestructed);
+            var destroyed = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<bool>>(PlayerProgressManager.Instance.DestructedNodes);
+            Assert.Equal(Enumerable.Range(1, 125).Select(i => i <= 6), destroyed);
+
+            Run(_host, "wait 30");
+            Assert.True(Node(7).IsDestructed);
+            Assert.Null(Object.FindObjectOfType<EndingScreen>());
+            Run(_host, "wait 55");
+            Assert.NotNull(Object.FindObjectOfType<EndingScreen>());
+        }
+
+        [Fact]
+        public void WaveIsGoneFromRaid15()
+        {
+            OpenWorldMap(15);
+            Assert.NotNull(ScreenManager.Instance.GetScreen<WorldMapScreen>());
+            Assert.Null(Object.FindObjectOfType<Wave>());
+        }
     }
 }
