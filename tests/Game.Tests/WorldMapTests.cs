@@ -195,5 +195,18 @@ namespace Game.Tests
             Assert.NotNull(ScreenManager.Instance.GetScreen<WorldMapScreen>());
             Assert.Null(Object.FindObjectOfType<Wave>());
         }
+    
+
+        [Theory]
+        [InlineData(5, 0)]
+        [InlineData(11, 2)]
+        [InlineData(30, 15)]
+        [InlineData(124, 60)]
+        public void MapScrollsBySectionsOfTwoRaidsUpToItsLastSection(int raid, int sections)
+        {
+            WorldMapScreen map = OpenWorldMap(raid);
+            Transform layer = map.transform.Find("MovingLayer");
+            Assert.Equal(-320f * sections, layer.localPosition.x, 1);
+        }
     }
 }
