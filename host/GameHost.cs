@@ -195,12 +195,17 @@ namespace Host
         }
 
         /// <summary>
-        /// What a clickable object shows: its own pictures, then those drawn over its rect from
-        /// elsewhere in the hierarchy, as a map's room shows its content.
+        /// What a clickable object shows: its own pictures, then, for what is not a button, those
+        /// drawn over its rect from elsewhere in the hierarchy, as a map's room shows its content.
         /// </summary>
         private static IEnumerable<string> Pictures(Transform t)
         {
             IEnumerable<string> own = t.GetComponentsInChildren<Transform>().Where(c => !Clickable(c.gameObject) || c == t).Select(Sprite);
+            if (t.GetComponent<Selectable>() != null)
+            {
+                return own.Where(x => x != null).Distinct();
+            }
+
             Rect area = WorldRect((RectTransform)t);
             Transform screen = Screen(t);
             IEnumerable<string> over = ActiveTransforms()

@@ -26,8 +26,24 @@ namespace AlvoRo
         
         void Start()
         {
-            // Takes the mercenary selected when the menu opens; later changes are not picked up.
+            // Takes the mercenary selected when the menu opens, and then each one selected in it.
             SetModel( SingletonSettings<Mercenaries>.Instance.CurrentMercenary );
+            var mercs = SingletonSettings<Mercenaries>.Instance.GetAll();
+            var selections = GetComponentsInChildren<MercenarySelection>( true );
+            for ( int i = 0; i < selections.Length && i < mercs.Count; i++ )
+            {
+                selections[ i ].SetModel( mercs[ i ] );
+            }
+
+            SingletonSettings<Mercenaries>.Instance.CurrentMercenaryChanged += SetModel;
+        }
+
+        private void OnDestroy()
+        {
+            if ( SingletonSettings<Mercenaries>.Instance != null )
+            {
+                SingletonSettings<Mercenaries>.Instance.CurrentMercenaryChanged -= SetModel;
+            }
         }
 
         private void SetModel( Mercenary model )
@@ -40,6 +56,14 @@ namespace AlvoRo
 
         void Update()
         {
+            if ( Input.GetKeyDown( KeyCode.RightArrow ) )
+            {
+                SingletonSettings<Mercenaries>.Instance.NextMercenary();
+            }
+            else if ( Input.GetKeyDown( KeyCode.LeftArrow ) )
+            {
+                SingletonSettings<Mercenaries>.Instance.PrevMercenary();
+            }
         }
 
         private void UpdateView()
