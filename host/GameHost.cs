@@ -68,10 +68,7 @@ namespace Host
                         Frames(1);
                         break;
                     case "hold":
-                        Input.Press(Key(words[1]));
-                        Frames(Seconds(words[2]));
-                        Input.Release(Key(words[1]));
-                        Frames(1);
+                        Hold(words.Skip(1).Take(words.Length - 2).ToList(), Seconds(words[words.Length - 1]));
                         break;
                     case "click":
                         bool button = words.Length > 2 && Buttons.Contains(words[words.Length - 1].ToLowerInvariant());
@@ -308,6 +305,33 @@ namespace Host
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Holds keys, and the pointer down on objects, together for that many frames. A name that
+        /// is no KeyCode is an object's path.
+        /// </summary>
+        private void Hold(List<string> names, int frames)
+        {
+            var keys = names.Where(n => Aliases.ContainsKey(n) || Enum.TryParse(n, true, out KeyCode _)).Select(Key).ToList();
+            var pressed = names.Where(n => !(Aliases.ContainsKey(n) || Enum.TryParse(n, true, out KeyCode _)))
+                .Select(n => (target: Find(n), data: Pointer(Find(n), "left"))).ToList();
+            keys.ForEach(Input.Press);
+            foreach ((GameObject target, PointerEventData data) in pressed)
+            {
+                Hover(target, data);
+                ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            }
+
+            Frames(frames);
+            keys.ForEach(Input.Release);
+            foreach ((GameObject target, PointerEventData data) in pressed)
+            {
+                data.eligibleForClick = false;
+                ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            }
+
             Frames(1);
         }
 

@@ -33,9 +33,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>The screen's line for the first object of that name.</summary>
+        /// <summary>The screen's line for the first object of that name, without its number.</summary>
         protected static string Line(GameHost host, string name) =>
-            host.Screen().Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(name + " ") || l.StartsWith(name + ":")) ?? "";
+            host.Screen().Split('\n').Select(l => System.Text.RegularExpressions.Regex.Replace(l.Trim(), "^([^:<\\[]*?)#\\d+", "$1"))
+                .FirstOrDefault(l => l.StartsWith(name + " ") || l.StartsWith(name + ":")) ?? "";
 
         /// <summary>A first launch, played to the first raid, so that the next launch opens the main menu.</summary>
         protected GameHost LaunchTwice()
