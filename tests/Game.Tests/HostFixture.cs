@@ -35,7 +35,7 @@ namespace Game.Tests
 
         /// <summary>The screen's line for the first object of that name, without its number.</summary>
         protected static string Line(GameHost host, string name) =>
-            host.Screen().Split('\n').Select(l => System.Text.RegularExpressions.Regex.Replace(l.Trim(), "^([^:<\\[]*?)#\\d+", "$1"))
+            host.Screen().Split('\n').Select(l => System.Text.RegularExpressions.Regex.Replace(l.Trim(), "^([^:<\\[]+?)#\\d+(?=[ :])", "$1"))
                 .FirstOrDefault(l => l.StartsWith(name + " ") || l.StartsWith(name + ":")) ?? "";
 
         /// <summary>A first launch, played to the first raid, so that the next launch opens the main menu.</summary>
