@@ -139,5 +139,89 @@ namespace Game.Tests
             Run(_host, "click Take\nwait 3");
             Assert.False(Spaceship.Instance.IsRewardReady);
         }
+    
+
+        [Fact]
+        public void BarsAndTheSpeedrunTimerFollowTheirValues()
+        {
+            MainMenu();
+            Credits.Instance.Value = 345;
+            GlobalInventory.Instance.GoldBoxes = 4;
+            Run(_host, "wait 2");
+            Assert.Equal("Animated: \"345\"", Line(_host, "Animated"));
+            Assert.Equal("Amount: \"4\"", Line(_host, "Amount"));
+            Assert.DoesNotContain("GameTimerPanel", _host.Screen());
+
+            SettingsManager.SpeedrunEnabled = true;
+            Run(_host, "click Window/Settings\nwait 0.5\nkey Esc\nwait 0.5");
+            MenuManager.Instance.CloseMenu<MainMenu>();
+            MenuManager.Instance.OpenMenu<MainMenu>();
+            Run(_host, "wait 2");
+            float time = GameTimer.Instance.CurrentTime;
+            Assert.Contains("GameTimerPanel", _host.Screen());
+            Run(_host, "wait 2");
+            Assert.Equal(time + 2, GameTimer.Instance.CurrentTime, 1);
+        }
+
+        [Theory]
+        [InlineData(CardType.Mercenary, "Scout")]
+        [InlineData(CardType.Mercenary, "Trooper")]
+        [InlineData(CardType.RandomMercenary, "Random")]
+        [InlineData(CardType.Location, "3")]
+        [InlineData(CardType.Monster, "Cyborg")]
+        [InlineData(CardType.Item, "ShotgunAmmo")]
+        [InlineData(CardType.Weapon, "Rifle3")]
+        [InlineData(CardType.Credits, "3000")]
+        public void EachCardTypeGivesItsReward(CardType type, string id)
+        {
+            MainMenu();
+            var card = Object.Instantiate(Resources.Load<Card>("Prefabs/Card"), ScreenManager.CanvasTransform, false);
+            Run(_host, "frames 2");
+            int credits = Credits.Instance.Value;
+            int level = Mercenaries.Instance[MercenaryType.Trooper].Level;
+            int unlocked = Mercenaries.Instance.GetAll().Count(m => m.IsUnlocked);
+            card.SetModel(Cards.Instance.GetCardInfo(id, type), true);
+            card.Open(false);
+
+            switch (type)
+            {
+                case CardType.Mercenary when id == "Trooper":
+                    Assert.Equal(level + 1, Mercenaries.Instance[MercenaryType.Trooper].Level);
+                    break;
+                case CardType.Mercenary:
+                    Assert.True(Mercenaries.Instance[MercenaryType.Scout].IsUnlocked);
+                    break;
+                case CardType.RandomMercenary:
+                    Assert.True(Mercenaries.Instance.GetAll().Count(m => m.IsUnlocked) > unlocked || Mercenaries.Instance[MercenaryType.Trooper].Level > level);
+                    break;
+                case CardType.Location:
+                    Assert.Contains(Locations.Instance.GetUnlocked(), l => l.Id == 3);
+                    break;
+                case CardType.Monster:
+                    Assert.False(Monsters.Instance.IsMonsterLocked(MonsterType.Cyborg));
+                    break;
+                case CardType.Item:
+                    Assert.Equal(6, GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun));
+                    break;
+                case CardType.Weapon:
+                    Assert.Contains(GlobalInventory.Instance.GetWeapons(WeaponGroup.Rifle), w => w.Type == WeaponType.Rifle3);
+                    break;
+                case CardType.Credits:
+                    Assert.Equal(credits + 3000, Credits.Instance.Value);
+                    break;
+            }
+        }
+
+        [Fact]
+        public void QuestCompletedInARaidShowsItsNotification()
+        {
+            _host = Boot();
+            Run(_host, "click skipButton\nwait 3");
+            Quest quest = Quests.Instance.ActualQuests.First(q => q.TargetType == -1);
+            Quests.Instance.RegisterEvent(quest.Type, quest.MaxProgress);
+            Run(_host, "wait 1");
+            Assert.Equal("Description: \"" + QuestPanel.GetQuestDescription(quest) + "\"", Line(_host, "Description"));
+            Assert.Contains("Quest complete!", _host.Screen());
+        }
     }
 }
