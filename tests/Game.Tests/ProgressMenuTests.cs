@@ -150,7 +150,7 @@ namespace Game.Tests
             Run(_host, "wait 2");
             Assert.Equal("Animated: \"345\"", Line(_host, "Animated"));
             Assert.Equal("Amount: \"4\"", Line(_host, "Amount"));
-            Assert.DoesNotContain("GameTimerPanel", _host.Screen());
+            Assert.Equal("", Line(_host, "Time"));
 
             SettingsManager.SpeedrunEnabled = true;
             Run(_host, "click Window/Settings\nwait 0.5\nkey Esc\nwait 0.5");
@@ -158,7 +158,7 @@ namespace Game.Tests
             MenuManager.Instance.OpenMenu<MainMenu>();
             Run(_host, "wait 2");
             float time = GameTimer.Instance.CurrentTime;
-            Assert.Contains("GameTimerPanel", _host.Screen());
+            Assert.Contains("<mspace=6>00", Line(_host, "Time"));
             Run(_host, "wait 2");
             Assert.Equal(time + 2, GameTimer.Instance.CurrentTime, 1);
         }
