@@ -178,23 +178,10 @@ namespace UnityEngine
                 return "";
             }
 
-            if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (IsSequence(type, out Type element))
             {
-                Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-                if (isPrefab && typeof(Object).IsAssignableFrom(element))
-                {
-                    list.Add(Placeholder(element, fieldName, owner, depth));
-                }
-
-                if (!type.IsArray)
-                {
-                    return list;
-                }
-
-                Array array = Array.CreateInstance(element, list.Count);
-                list.CopyTo(array, 0);
-                return array;
+                bool template = isPrefab && typeof(Object).IsAssignableFrom(element);
+                return Sequence(type, element, template ? new[] { Placeholder(element, fieldName, owner, depth) } : new object[0]);
             }
 
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
@@ -228,6 +215,32 @@ namespace UnityEngine
             }
 
             return null;
+        }
+
+        /// <summary>A serialized list or array, and its element type.</summary>
+        private static bool IsSequence(Type type, out Type element)
+        {
+            element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            return element != null;
+        }
+
+        /// <summary>A new list or array of that type holding the items.</summary>
+        private static object Sequence(Type type, Type element, IEnumerable<object> items)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            foreach (object item in items)
+            {
+                list.Add(item);
+            }
+
+            if (!type.IsArray)
+            {
+                return list;
+            }
+
+            Array array = Array.CreateInstance(element, list.Count);
+            list.CopyTo(array, 0);
+            return array;
         }
 
         internal static Type FindType(string name)
@@ -362,23 +375,9 @@ namespace UnityEngine
                 return type == typeof(GameObject) ? found.gameObject : (object)found.GetComponent(type);
             }
 
-            if (token is JArray array && (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            if (token is JArray array && IsSequence(type, out Type element))
             {
-                Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-                foreach (JToken item in array)
-                {
-                    list.Add(Convert(item, element, root, owner));
-                }
-
-                if (!type.IsArray)
-                {
-                    return list;
-                }
-
-                Array result = Array.CreateInstance(element, list.Count);
-                list.CopyTo(result, 0);
-                return result;
+                return Sequence(type, element, array.Select(item => Convert(item, element, root, owner)));
             }
 
             if (token is JObject obj && IsPlainSerializable(type))
