@@ -578,8 +578,6 @@ namespace DG.Tweening
 
         public static bool IsPlaying(this Tween t) => t.Active && t.Playing && !t.Completed;
 
-        public static bool IsComplete(this Tween t) => t.Completed;
-
         public static YieldInstruction WaitForCompletion(this Tween t) => new WaitCondition(() => !t.Active || t.Completed);
     }
 

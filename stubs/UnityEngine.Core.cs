@@ -381,8 +381,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
 
-        public int GetSiblingIndex() => Parent == null ? Engine.Roots.IndexOf(gameObject) : Parent.Children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (Parent != null)

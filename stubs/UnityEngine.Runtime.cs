@@ -270,19 +270,11 @@ namespace UnityEngine
 
         public static bool anyKey => Held.Count > 0;
 
-        public static bool anyKeyDown => Down.Count > 0;
-
         public static bool GetKey(KeyCode key) => Held.Contains(key);
 
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
 
         public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
-
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         /// <summary>Host: the key goes down before the next frame.</summary>
         public static void Press(KeyCode key)
@@ -511,8 +503,6 @@ namespace UnityEngine
             isPlaying = clip != null;
             LastPlayed = clip;
         }
-
-        public void PlayOneShot(AudioClip c) => LastPlayed = c;
 
         public void Stop() => isPlaying = false;
     }

@@ -349,12 +349,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MaxValue = 1;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get => m_MinValue;
-            set => m_MinValue = value;
-        }
-
         public float maxValue
         {
             get => m_MaxValue;
@@ -439,7 +433,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
         public Vector2 velocity { get; set; }
     }
 
