@@ -26,7 +26,6 @@ namespace AlvoRo
                 SetValueSilent(value);
                 if (delta > 0)
                 {
-                    SingletonSettings<Quests>.Instance?.RegisterEvent(QuestType.GatherCredits, delta);
                     SteamAchievements.Instance?.RegisterGatherCredits(delta);
                 }
 

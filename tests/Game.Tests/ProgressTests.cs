@@ -136,17 +136,35 @@ namespace Game.Tests
             Assert.Equal(kept, Quests.Instance.ActualQuests.Select(q => (q.Type, q.CurrentProgress)).ToList());
         }
 
-        [Fact]
-        public void KillQuestCountsOnlyItsMonster()
+        /// <summary>Claims running quests until one of the type runs.</summary>
+        private static Quest RunningQuest(QuestType type)
         {
-            Boot();
-            Quest kill;
-            while ((kill = Quests.Instance.ActualQuests.FirstOrDefault(q => q.Type == QuestType.KillMonster)) == null)
+            Quest quest;
+            while ((quest = Quests.Instance.ActualQuests.FirstOrDefault(q => q.Type == type)) == null)
             {
                 Quest done = Quests.Instance.ActualQuests.First();
                 done.CurrentProgress = done.MaxProgress;
                 Quests.Instance.GainRewardForQuest(done);
             }
+
+            return quest;
+        }
+
+        [Fact]
+        public void GatheredCreditsCountOnceTowardsTheirQuest()
+        {
+            Boot();
+            Quest gather = RunningQuest(QuestType.GatherCredits);
+            int progress = gather.CurrentProgress;
+            Credits.Instance.Value += 1;
+            Assert.Equal(progress + 1, gather.CurrentProgress);
+        }
+
+        [Fact]
+        public void KillQuestCountsOnlyItsMonster()
+        {
+            Boot();
+            Quest kill = RunningQuest(QuestType.KillMonster);
 
             var other = (MonsterType)((kill.TargetType + 1) % (int)MonsterType.None);
             Quests.Instance.RegisterMonsterKill(other);
