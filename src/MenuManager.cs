@@ -12,7 +12,6 @@ namespace AlvoRo
     /// </summary>
     public class MenuManager : MonoBehaviour
     {
-        private readonly Dictionary<Type, CommonMenu> _menus = new Dictionary<Type, CommonMenu>();
         private readonly List<CommonMenu> _opened = new List<CommonMenu>();
 
         public static MenuManager Instance { get; private set; }
@@ -61,11 +60,11 @@ namespace AlvoRo
 
         public T OpenMenu<T>() where T : CommonMenu
         {
-            if (!_menus.TryGetValue(typeof(T), out CommonMenu menu) || menu == null)
+            T menu = GetOpenedMenu<T>();
+            if (menu == null)
             {
                 menu = Instantiate(Resources.Load<T>("Prefabs/" + typeof(T).Name), ScreenManager.CanvasTransform, false);
                 menu.name = typeof(T).Name;
-                _menus[typeof(T)] = menu;
             }
 
             _opened.Remove(menu);
@@ -73,16 +72,10 @@ namespace AlvoRo
             menu.transform.SetAsLastSibling();
             menu.gameObject.SetActive(true);
             MenuOpened(menu);
-            return (T)menu;
+            return menu;
         }
 
-        public void CloseMenu<T>() where T : CommonMenu
-        {
-            if (_menus.TryGetValue(typeof(T), out CommonMenu menu))
-            {
-                CloseMenu(menu);
-            }
-        }
+        public void CloseMenu<T>() where T : CommonMenu => CloseMenu(GetOpenedMenu<T>());
 
         public void CloseMenu(CommonMenu menu)
         {
@@ -91,7 +84,6 @@ namespace AlvoRo
                 return;
             }
 
-            _menus.Remove(menu.GetType());
             menu.gameObject.SetActive(false);
             Destroy(menu.gameObject);
             MenuClosed(menu);
