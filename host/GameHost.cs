@@ -176,7 +176,7 @@ namespace Host
         }
 
         private static bool OverClickable(Transform t) =>
-            ActiveTransforms().Any(c => c != t && Clickable(c.gameObject) && Screen(c) == Screen(t) && Inside(WorldRect((RectTransform)t), WorldRect((RectTransform)c)));
+            ActiveTransforms().Any(c => c != t && Clickable(c.gameObject) && Screen(c) == Screen(t) && Inside(((RectTransform)t).WorldRect, ((RectTransform)c).WorldRect));
 
         private static bool UnderClickable(Transform t)
         {
@@ -203,10 +203,10 @@ namespace Host
                 return own.Where(x => x != null).Distinct();
             }
 
-            Rect area = WorldRect((RectTransform)t);
+            Rect area = ((RectTransform)t).WorldRect;
             Transform screen = Screen(t);
             IEnumerable<string> over = ActiveTransforms()
-                .Where(c => !c.IsChildOf(t) && Screen(c) == screen && !UnderClickable(c) && Inside(WorldRect((RectTransform)c), area))
+                .Where(c => !c.IsChildOf(t) && Screen(c) == screen && !UnderClickable(c) && Inside(((RectTransform)c).WorldRect, area))
                 .Select(Sprite);
             return own.Concat(over).Where(x => x != null).Distinct();
         }
@@ -224,13 +224,6 @@ namespace Host
 
         private static bool Inside(Rect inner, Rect outer) =>
             inner.xMin >= outer.xMin - 0.5f && inner.xMax <= outer.xMax + 0.5f && inner.yMin >= outer.yMin - 0.5f && inner.yMax <= outer.yMax + 0.5f;
-
-        private static Rect WorldRect(RectTransform t)
-        {
-            Vector3 a = t.TransformPoint(new Vector3(t.rect.xMin, t.rect.yMin));
-            Vector3 b = t.TransformPoint(new Vector3(t.rect.xMax, t.rect.yMax));
-            return Rect.MinMaxRect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-        }
 
         private static bool Clickable(GameObject go) =>
             go.GetComponents<Behaviour>().Any(b => b.enabled && (b is IPointerClickHandler || b is IPointerDownHandler && !(b is Selectable && !(b is Button))));
@@ -314,9 +307,8 @@ namespace Host
         /// </summary>
         private void Hold(List<string> names, int frames)
         {
-            var keys = names.Where(n => Aliases.ContainsKey(n) || Enum.TryParse(n, true, out KeyCode _)).Select(Key).ToList();
-            var pressed = names.Where(n => !(Aliases.ContainsKey(n) || Enum.TryParse(n, true, out KeyCode _)))
-                .Select(n => (target: Find(n), data: Pointer(Find(n), "left"))).ToList();
+            var keys = names.Where(IsKey).Select(Key).ToList();
+            var pressed = names.Where(n => !IsKey(n)).Select(Find).Select(t => (target: t, data: Pointer(t, "left"))).ToList();
             keys.ForEach(Input.Press);
             foreach ((GameObject target, PointerEventData data) in pressed)
             {
@@ -407,6 +399,8 @@ namespace Host
             ["2"] = KeyCode.Alpha2,
             ["3"] = KeyCode.Alpha3
         };
+
+        private static bool IsKey(string name) => Aliases.ContainsKey(name) || Enum.TryParse(name, true, out KeyCode _);
 
         private static KeyCode Key(string name) =>
             Aliases.TryGetValue(name, out KeyCode alias) ? alias : (KeyCode)Enum.Parse(typeof(KeyCode), name, true);

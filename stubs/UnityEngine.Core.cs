@@ -607,7 +607,8 @@ namespace UnityEngine
             m_SizeDelta = axis == Axis.Horizontal ? new Vector2(size - fromAnchors.x, m_SizeDelta.y) : new Vector2(m_SizeDelta.x, size - fromAnchors.y);
         }
 
-        internal Rect WorldRect
+        /// <summary>The rect in world space; the stand-in's own helper, which the host also reads.</summary>
+        public Rect WorldRect
         {
             get
             {
