@@ -13,7 +13,15 @@ namespace AlvoRo
         public static void LoadInstance()
         {
             Instance = new GameObject(typeof(T).Name).AddComponent<T>();
+            Instance.LoadSettings();
             Instance.LoadData();
+        }
+
+        /// <summary>
+        /// Fills the settings before LoadData runs; SingletonSettings reads them from JSON.
+        /// </summary>
+        protected virtual void LoadSettings()
+        {
         }
 
         protected virtual void LoadData()

@@ -10,16 +10,13 @@ namespace AlvoRo
     [JsonObject(MemberSerialization.OptIn)]
     public class SingletonSettings<T> : Singleton<T> where T : SingletonSettings<T>
     {
-        public new static void LoadInstance()
+        protected override void LoadSettings()
         {
-            Instance = new GameObject(typeof(T).Name).AddComponent<T>();
             TextAsset settings = Resources.Load<TextAsset>("Settings/" + typeof(T).Name);
             if (settings != null)
             {
-                JsonConvert.PopulateObject(settings.text, Instance);
+                JsonConvert.PopulateObject(settings.text, this);
             }
-
-            Instance.LoadData();
         }
     }
 }
