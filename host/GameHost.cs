@@ -159,7 +159,7 @@ namespace Host
                 depth++;
             }
 
-            foreach (Transform child in t)
+            foreach (Transform child in t.Cast<Transform>().OrderBy(Canvas.SortingOrderOf))
             {
                 Describe(child, depth, text);
             }
@@ -279,8 +279,20 @@ namespace Host
             return true;
         }
 
-        /// <summary>A canvas group that blocks no raycasts keeps the pointer off everything under it.</summary>
-        private static bool Blocked(Transform t) => t.GetComponentsInParent<CanvasGroup>().Any(g => !g.blocksRaycasts);
+        /// <summary>
+        /// A canvas group that blocks no raycasts keeps the pointer off everything under it, and so does
+        /// a graphic of a canvas sorted above the object's, where it covers the object (or, for an object
+        /// off the screen, the nearest point of the screen, which the pointer never leaves).
+        /// </summary>
+        private static bool Blocked(Transform t) => t.GetComponentsInParent<CanvasGroup>().Any(g => !g.blocksRaycasts) || Covered(t);
+
+        private static bool Covered(Transform t)
+        {
+            var hits = new List<RaycastResult>();
+            var at = new Vector2(Mathf.Clamp(t.position.x, 0, UnityEngine.Screen.width - 1), Mathf.Clamp(t.position.y, 0, UnityEngine.Screen.height - 1));
+            UnityEngine.Object.FindObjectOfType<GraphicRaycaster>()?.Raycast(new PointerEventData(null) { position = at }, hits);
+            return hits.Any(h => Canvas.SortingOrderOf(h.gameObject.transform) > Canvas.SortingOrderOf(t));
+        }
 
         public void Click(string path, string button = "left") => Click(Find(path), button);
 

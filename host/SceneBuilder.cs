@@ -18,8 +18,11 @@ namespace Host
 
             GameObject camera = Root(roots, "Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
+            // A screen-space canvas: the size of the screen, with screen coordinates as its world ones.
             var canvas = new GameObject("Canvas");
             canvas.transform.SetParent(camera.transform, false);
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<GraphicRaycaster>();
 

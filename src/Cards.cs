@@ -11,8 +11,9 @@ namespace AlvoRo
         public CardInfo GetCardInfo(string id, CardType type) => _cards.First(x => x.Id == id && x.Type == type);
 
         /// <summary>
-        /// A weighted pick among the cards of that rarity.
+        /// A weighted pick among the cards of that rarity, but for hidden mercenaries.
         /// </summary>
-        public CardInfo GetRandomCard(CardRarity rarity) => DropManager<CardInfo>.GenerateDrop(_cards.Where(x => x.Rarity == rarity).ToList(), x => x.Value);
+        public CardInfo GetRandomCard(CardRarity rarity) => DropManager<CardInfo>.GenerateDrop(_cards.Where(x => x.Rarity == rarity
+            && (x.Type != CardType.Mercenary || SingletonSettings<Mercenaries>.Instance.CanBeObtained(SingletonSettings<Mercenaries>.Instance[x.Id].Type))).ToList(), x => x.Value);
     }
 }

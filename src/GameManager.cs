@@ -82,8 +82,9 @@ namespace AlvoRo
                 SoundManager.Instance.PlayMusic();
 
                 // LaunchCount is raised during initialization, so on the very first launch it
-                // reads 1 here and the first raid starts right away.
-                if (PlayerProfile.LaunchCount <= 1)
+                // reads 1 here and the first raid starts right away, as it does on any launch
+                // before the first raid was ever started.
+                if (PlayerProfile.LaunchCount <= 1 || Singleton<PlayerProgressManager>.Instance.CurrentRaidId == 0)
                 {
                     StartFirstRaid();
                 }

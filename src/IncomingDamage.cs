@@ -6,7 +6,7 @@ namespace AlvoRo
     /// </summary>
     public struct IncomingDamage
     {
-        public int Value;
+        public float Value;
         public bool IsMiss;
         public bool IsCrit;
         public AmmoType Type;

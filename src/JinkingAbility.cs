@@ -3,7 +3,7 @@ namespace AlvoRo
     /// <summary>
     /// The monster jinks every other turn: while it does, shots cannot reach it, only the axe.
     /// </summary>
-    public class JinkingAbility : AbstractTurnAbility
+    public class JinkingAbility : AbstractTurnAbility, IOnDamageAbility
     {
         public JinkingAbility() : base(AbilityType.Jinking)
         {
@@ -17,6 +17,14 @@ namespace AlvoRo
             }
 
             State = State == AbilityState.Active ? AbilityState.Inactive : AbilityState.Active;
+        }
+
+        public void ProcessDamage(ref IncomingDamage damage, bool isPreview)
+        {
+            if (State == AbilityState.Active && damage.Type != AmmoType.Melee)
+            {
+                damage.Value = 0;
+            }
         }
     }
 }

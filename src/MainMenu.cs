@@ -1,5 +1,6 @@
 #region
 using DG.Tweening;
+using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -51,7 +52,7 @@ namespace AlvoRo
         }
         private void OnButtonAchievsClicked()
         {
-
+            SteamFriends.ActivateGameOverlay("Achievements");
         }
 
         public override void OnCloseButtonClick()

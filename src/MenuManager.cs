@@ -7,8 +7,8 @@ namespace AlvoRo
 {
     /// <summary>
     /// Opens menus from their prefabs, "Prefabs/&lt;Type&gt;", over the screens: a menu is made when it
-    /// opens and destroyed when it closes, so there is one instance of each at most. Enter and Escape
-    /// go to the top menu, or to the active screen when no menu is open.
+    /// opens and destroyed when it closes, so there is one instance of each at most. Enter, and Escape
+    /// where it has a close button, go to the top menu, or to the active screen when no menu is open.
     /// </summary>
     public class MenuManager : MonoBehaviour
     {
@@ -47,7 +47,7 @@ namespace AlvoRo
                 {
                     top.OnEnterPressed();
                 }
-                else
+                else if (top.HasCloseButton)
                 {
                     top.OnCloseButtonClick();
                 }

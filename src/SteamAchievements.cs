@@ -431,5 +431,15 @@ public class SteamAchievements : MonoBehaviour
 
     public void ResetAllStats()
     {
+        SteamUserStats.ResetAllStats(true);
+        foreach (SteamStat steamStat in SteamStats.Keys.ToList())
+        {
+            SteamStats[steamStat] = 0;
+        }
+
+        foreach (Achievement achievement in Achievements)
+        {
+            achievement.IsAchieved = false;
+        }
     }
 }

@@ -5,9 +5,10 @@ using UnityEngine;
 namespace AlvoRo
 {
     /// <summary>
-    /// Builds the world map from WorldMapSettings, once per game: nodes 1 to LastNodeIndex, two to a
-    /// section, and the sections' biomes. Each biome covers the sections from its start to its end
-    /// index; where it ends, the transition to the next biome's type takes the section.
+    /// Builds the world map from WorldMapSettings, once per game: two nodes to each section's two
+    /// slots, those beyond LastNodeIndex kept hidden, and the sections' biomes. Each biome covers the
+    /// sections from its start to its end index; where it ends, the transition to the next biome's
+    /// type takes the section.
     /// </summary>
     public class WorldMapManager : Singleton<WorldMapManager>
     {
@@ -31,7 +32,7 @@ namespace AlvoRo
         {
             WorldMapSettings settings = SingletonSettings<WorldMapSettings>.Instance;
             var data = new WorldMapData();
-            for (int i = 1; i <= WorldMapSettings.LastNodeIndex; i++)
+            for (int i = 1; i <= (WorldMapSettings.LastSectionIndex + 1) * 2; i++)
             {
                 data.Locations.Add(new WorldMapLocation { LocationIndex = i });
             }

@@ -1,9 +1,12 @@
 // Stand-in for Steamworks.NET and the Steam client (Steamworks): Init succeeds, stats and
-// achievements are kept in memory, and RunCallbacks delivers what RequestCurrentStats and
-// StoreStats queued. No Steam client is reached.
+// achievements are kept in Steam.json in the data folder (read at Init, written by StoreStats),
+// RunCallbacks delivers what RequestCurrentStats and StoreStats queued, and the overlay is a line
+// of output. No Steam client is reached.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace Steamworks
 {
@@ -75,10 +78,10 @@ namespace Steamworks
 
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>A new session of the stand-in client: its stats and achievements start empty.</summary>
+        /// <summary>A new session of the stand-in client: its stats and achievements are read back.</summary>
         public static bool Init()
         {
-            SteamUserStats.Clear();
+            SteamUserStats.Load();
             IsInitialized = true;
             return true;
         }
@@ -113,11 +116,41 @@ namespace Steamworks
 
         public static IReadOnlyDictionary<string, int> StoredStats => Stats;
 
-        internal static void Clear()
+        private static string FilePath => Path.Combine(UnityEngine.Application.persistentDataPath, "Steam.json");
+
+        private sealed class Saved
         {
+            public Dictionary<string, int> Stats = new Dictionary<string, int>();
+            public HashSet<string> Achievements = new HashSet<string>();
+        }
+
+        internal static void Load()
+        {
+            Saved saved = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Saved>(File.ReadAllText(FilePath)) : new Saved();
             Stats.Clear();
             Achieved.Clear();
             Unstored.Clear();
+            saved.Stats.ToList().ForEach(x => Stats[x.Key] = x.Value);
+            Achieved.UnionWith(saved.Achievements);
+        }
+
+        private static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(new Saved { Stats = Stats, Achievements = Achieved }));
+        }
+
+        public static bool ResetAllStats(bool bAchievementsToo)
+        {
+            Stats.Clear();
+            if (bAchievementsToo)
+            {
+                Achieved.Clear();
+                Unstored.Clear();
+            }
+
+            Save();
+            return SteamAPI.IsInitialized;
         }
 
         public static IEnumerable<string> Achievements => Achieved;
@@ -177,7 +210,13 @@ namespace Steamworks
             }
 
             Unstored.Clear();
+            Save();
             return true;
         }
+    }
+
+    public static class SteamFriends
+    {
+        public static void ActivateGameOverlay(string pchDialog) => Console.WriteLine("Steam overlay: " + pchDialog);
     }
 }

@@ -684,7 +684,7 @@ namespace UnityEngine
             Coroutines.Clear();
             ResetHooks();
             Time.Reset();
-            Random.InitState(0);
+            Random.InitState((int)DateTime.Now.Ticks);
             Input.Reset();
             Resources.ClearCache();
             Application.QuitRequested = false;

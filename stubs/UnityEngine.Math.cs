@@ -321,10 +321,10 @@ namespace UnityEngine
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
     }
 
-    /// <summary>Unity's random numbers, seeded by InitState so that a run repeats.</summary>
+    /// <summary>Unity's random numbers, seeded from the clock at start, and by InitState so that a run repeats.</summary>
     public static class Random
     {
-        private static System.Random _random = new System.Random(0);
+        private static System.Random _random = new System.Random();
 
         public static void InitState(int seed) => _random = new System.Random(seed);
 

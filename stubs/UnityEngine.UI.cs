@@ -449,13 +449,16 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : UIBehaviour
     {
-        /// <summary>The active graphics under the pointer that take raycasts, topmost (last drawn) first.</summary>
+        /// <summary>
+        /// The active graphics under the pointer that take raycasts, topmost (highest sorting order,
+        /// then last drawn) first.
+        /// </summary>
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             IEnumerable<Graphic> graphics = transform.root.Walk(false)
                 .SelectMany(t => t.gameObject.GetComponents<Graphic>())
                 .Where(g => g.isActiveAndEnabled && g.raycastTarget && !BlockedByGroup(g) && g.rectTransform.WorldRect.Contains(eventData.position));
-            resultAppendList.AddRange(graphics.Reverse().Select(g => new RaycastResult { gameObject = g.gameObject }));
+            resultAppendList.AddRange(graphics.Reverse().OrderByDescending(g => Canvas.SortingOrderOf(g.transform)).Select(g => new RaycastResult { gameObject = g.gameObject }));
         }
 
         private static bool BlockedByGroup(Graphic g)

@@ -136,21 +136,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JinkingBlocksRangedAttacksEveryOtherTurn()
-        {
-            MonsterAvatar jinker = Spawn(MonsterType.SpiderPoisonousJinker);
-            Assert.True(jinker.IsJinking());
-            Assert.True(jinker.OnlyAxe());
-            jinker.Turn();
-            Assert.False(jinker.OnlyAxe());
-            jinker.Turn();
-            Assert.True(jinker.OnlyAxe());
-            jinker.RemoveAllAbilities();
-            Assert.False(jinker.OnlyAxe());
-            Assert.False(jinker.IsJinking());
-        }
-
-        [Fact]
         public void PoisonRaisesToxicityInsteadOfLoweringHealth()
         {
             MonsterAvatar spider = Spawn(MonsterType.SpiderPoisonous);

@@ -51,6 +51,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void JinkingMonsterTakesOnlyTheAxeOnEveryOtherTurn()
+        {
+            StartBattle(MercenaryType.Trooper, MonsterType.ZombieJinkedDamager);
+            Equip(WeaponType.Rifle1);
+            MonsterAvatar zombie = _monsters.Values.Single();
+            var damage = new List<int>();
+            _battle.OnMonsterAttacked += (id, value, crit, miss) => damage.Add(value);
+
+            _battle.ActionOnPanel(zombie.Id, UnityEngine.EventSystems.PointerEventData.InputButton.Left);
+            Assert.Equal(zombie.MaxHealth, zombie.CurrentHealth);
+            _battle.ActionOnPanel(zombie.Id, UnityEngine.EventSystems.PointerEventData.InputButton.Left);
+            _raid.CurrentMerc.SwitchToSecondaryWeapon();
+            _battle.ActionOnPanel(zombie.Id, UnityEngine.EventSystems.PointerEventData.InputButton.Left);
+
+            Assert.Equal(0, damage[0]);
+            Assert.True(damage[1] > 0 && damage[2] > 0);
+            Assert.Equal(zombie.MaxHealth - damage[1] - damage[2], zombie.CurrentHealth);
+        }
+
+        [Fact]
         public void EmptyOrFrozenWeaponAttacksNothingAndSpendsNothing()
         {
             StartBattle(MercenaryType.Trooper, MonsterType.Golem);

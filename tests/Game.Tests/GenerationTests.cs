@@ -118,11 +118,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WorldMapHas125NodesInSectionsWithStoryAndRewardNodesAndKeepsIt()
+        public void EachNewGameDrawsItsOwnWorldMap()
+        {
+            Boot();
+            string first = string.Join(",", WorldMapManager.Instance.Sections.Select(s => (s.VariantNumber, s.DirectionOfImage)));
+            Dispose();
+            Boot();
+            Assert.NotEqual(first, string.Join(",", WorldMapManager.Instance.Sections.Select(s => (s.VariantNumber, s.DirectionOfImage))));
+        }
+
+        [Fact]
+        public void WorldMapHasANodeForEachSlotInSectionsWithStoryAndRewardNodesAndKeepsIt()
         {
             Boot();
             IList<WorldMapLocation> locations = WorldMapManager.Instance.Locations;
-            Assert.Equal(Enumerable.Range(1, 125), locations.Select(l => l.LocationIndex));
+            Assert.Equal(Enumerable.Range(1, 128), locations.Select(l => l.LocationIndex));
             var storyIds = WorldMapSettings.Instance.StorylineLocations.Select(s => s.Id).ToList();
             var rewardIds = WorldMapSettings.Instance.RewardLocations.Select(s => s.Id).ToList();
             Assert.Equal(storyIds, locations.Where(l => l.IsStoryline).Select(l => l.LocationIndex));

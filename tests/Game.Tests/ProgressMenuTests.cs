@@ -168,7 +168,7 @@ namespace Game.Tests
         [InlineData(CardType.Mercenary, "Trooper")]
         [InlineData(CardType.RandomMercenary, "Random")]
         [InlineData(CardType.Location, "3")]
-        [InlineData(CardType.Monster, "Cyborg")]
+        [InlineData(CardType.Monster, "GhoulArmored")]
         [InlineData(CardType.Item, "ShotgunAmmo")]
         [InlineData(CardType.Weapon, "Rifle3")]
         [InlineData(CardType.Credits, "3000")]
@@ -198,7 +198,7 @@ namespace Game.Tests
                     Assert.Contains(Locations.Instance.GetUnlocked(), l => l.Id == 3);
                     break;
                 case CardType.Monster:
-                    Assert.False(Monsters.Instance.IsMonsterLocked(MonsterType.Cyborg));
+                    Assert.False(Monsters.Instance.IsMonsterLocked(MonsterType.GhoulArmored));
                     break;
                 case CardType.Item:
                     Assert.Equal(6, GlobalInventory.Instance.GetAmmo(AmmoType.Shotgun));
@@ -209,6 +209,18 @@ namespace Game.Tests
                 case CardType.Credits:
                     Assert.Equal(credits + 3000, Credits.Instance.Value);
                     break;
+            }
+        }
+
+        [Fact]
+        public void GoldBoxesDealNoHiddenMercenaryAndOnlyItemsThatTheCardGives()
+        {
+            MainMenu();
+            for (int i = 0; i < 200; i++)
+            {
+                CardInfo card = Cards.Instance.GetRandomCard(i % 2 == 0 ? CardRarity.Rare : CardRarity.Common);
+                Assert.False(card.Type == CardType.Mercenary && Mercenaries.Instance[card.Id].IsHidden, card.Id);
+                Assert.False(card.Type == CardType.Item && Items.Instance[card.Id].Kind != ItemKind.Ammo, card.Id);
             }
         }
 

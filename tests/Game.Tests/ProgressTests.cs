@@ -29,7 +29,7 @@ namespace Game.Tests
 
             Assert.Empty(errors);
             Assert.NotNull(WorldMapSettings.Instance);
-            Assert.Equal(WorldMapSettings.LastNodeIndex, WorldMapManager.Instance.Locations.Count);
+            Assert.Equal((WorldMapSettings.LastSectionIndex + 1) * 2, WorldMapManager.Instance.Locations.Count);
             Assert.NotNull(Spaceship.Instance);
             Assert.Equal(Mercenaries.Instance[MercenaryType.Trooper], Mercenaries.Instance.CurrentMercenary);
         }

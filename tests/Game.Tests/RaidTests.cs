@@ -228,6 +228,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AmmoTerminalGivesTheAmmoItShows()
+        {
+            StartFirstRaid(1);
+            Room terminal = ExploreTo(ContentType.AmmoTerminal);
+            Assert.NotNull(terminal);
+            Credits.Instance.Value = 1000;
+            Click(terminal);
+            int shown = int.Parse(Line(_host, "Count").Split('"')[1]);
+            int ammo = AllAmmo();
+            Run(_host, "click Window/Buy\nwait 2");
+            Assert.Equal(ammo + shown, AllAmmo());
+        }
+
+        private static int AllAmmo() => Enum.GetValues(typeof(AmmoType)).Cast<AmmoType>().Where(t => t > AmmoType.Melee).Sum(GlobalInventory.Instance.GetAmmo);
+
+        [Fact]
         public void RaidWithAMapEventOpensItsPopupWhichOkCloses()
         {
             StartFirstRaid();

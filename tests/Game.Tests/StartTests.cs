@@ -1,6 +1,6 @@
+using System.Linq;
 using AlvoRo;
 using Host;
-using Steamworks;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +19,17 @@ namespace Game.Tests
 
             Run(host, "click skipButton\nwait 1");
             Assert.Null(ScreenManager.Instance.GetScreen<IntroScreen>());
+            Assert.NotNull(ScreenManager.Instance.GetScreen<MapViewer>());
+            Assert.Equal(1, GameManager.Instance.GetRaidData().LevelNumber);
+        }
+
+        [Fact]
+        public void QuittingDuringTheIntroLeavesTheFirstRaidForTheNextLaunch()
+        {
+            Boot();
+            GameHost host = NewHost();
+            host.Start();
+            Run(host, "wait 12");
             Assert.NotNull(ScreenManager.Instance.GetScreen<MapViewer>());
             Assert.Equal(1, GameManager.Instance.GetRaidData().LevelNumber);
         }
@@ -131,14 +142,52 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SteamStandInGetsTheRegisteredStatsAndAchievements()
+        public void SteamKeepsTheStatsAndAchievementsBetweenLaunchesUntilTheOverlayResetsThem()
         {
-            GameHost host = Boot();
-            Run(host, "wait 3");
-            SteamAchievements.Instance.RegisterQuestComplete();
-            Run(host, "wait 4");
-            Assert.Equal(1, SteamUserStats.StoredStats["CompletedQuests"]);
-            Assert.Contains("Achieve_" + (uint)AchievementType.FirstQuest, SteamUserStats.Achievements);
+            Debug.isDebugBuild = true;
+            try
+            {
+                GameHost host = Boot();
+                Run(host, "wait 3");
+                SteamAchievements.Instance.RegisterQuestComplete();
+                Run(host, "wait 4");
+
+                host = Boot();
+                Run(host, "wait 3");
+                Assert.Equal(1, SteamAchievements.Instance.SteamStats[SteamStat.CompletedQuests]);
+                Assert.True(FirstQuest().IsAchieved);
+
+                Run(host, "key F7\nclick ResetStats\nwait 4");
+                Assert.Equal(0, SteamAchievements.Instance.SteamStats[SteamStat.CompletedQuests]);
+                Assert.False(FirstQuest().IsAchieved);
+                Run(Boot(), "wait 3");
+                Assert.False(FirstQuest().IsAchieved);
+            }
+            finally
+            {
+                Debug.isDebugBuild = false;
+            }
+        }
+
+        private static Achievement FirstQuest() => SteamAchievements.Instance.Achievements.Single(a => a.Type == AchievementType.FirstQuest);
+
+        [Fact]
+        public void AchievementsButtonOpensSteamsOverlay()
+        {
+            GameHost host = LaunchTwice();
+            var output = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                Run(host, "click Window/Achievements");
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+
+            Assert.Contains("Steam overlay: Achievements", output.ToString());
         }
 
         [Fact]

@@ -77,9 +77,9 @@ namespace Game.Tests
         {
             OpenWorldMap(5);
             int credits = Credits.Instance.Value;
-            Run(_host, "click #5 RaidNode\nwait 2");
+            Run(_host, "click #5 RaidNode\nwait 2\nkey Esc\nwait 1");
             Assert.NotNull(MenuManager.Instance.GetOpenedMenu<WorldMapRewardMenu>());
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < 10; i++)
             {
                 Run(_host, "key Enter\nwait 1");
             }
@@ -136,6 +136,64 @@ namespace Game.Tests
             Assert.Equal(1, PlayerProfile.LaunchCount);
         }
 
+        /// <summary>The raid won as its finish room does it: the level-complete menu, a reward and Continue.</summary>
+        private void WinRaid(int raid)
+        {
+            OpenWorldMap(raid);
+            GameManager.Instance.InitSession(RaidData.Generate(false));
+            GameManager.Instance.StartSession();
+            Run(_host, "wait 2");
+            MenuManager.Instance.OpenMenu<LevelCompleteMenu>();
+            Run(_host, "wait 7\nclick Continue\nwait 6\nclick Slot2\nwait 4\nclick Continue\nwait 6");
+        }
+
+        [Fact]
+        public void WinningRaid14SendsTheWaveAway()
+        {
+            WinRaid(14);
+            Assert.Equal(15, PlayerProgressManager.Instance.CurrentRaidId);
+            Assert.Null(Object.FindObjectOfType<Wave>());
+            Assert.NotNull(ScreenManager.Instance.GetScreen<WorldMapScreen>());
+        }
+
+        [Fact]
+        public void WinningRaid125WalksToTheSpaceshipAndShowsTheEnding()
+        {
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback collect = (message, stack, type) =>
+            {
+                if (type == LogType.Exception)
+                {
+                    errors.Add(message);
+                }
+            };
+            Application.logMessageReceived += collect;
+            try
+            {
+                WinRaid(125);
+            }
+            finally
+            {
+                Application.logMessageReceived -= collect;
+            }
+
+            Assert.Empty(errors);
+            Assert.NotNull(Object.FindObjectOfType<EndingScreen>());
+        }
+
+        [Fact]
+        public void LosingTheLastHeartInARaidShowsTheEndingAboveTheMap()
+        {
+            OpenWorldMap(3);
+            HeartController.Instance.Heart = 1;
+            Run(_host, "click #3 RaidNode\nwait 3\nhold L 3.2\nwait 6\nclick Continue\nwait 4");
+            Assert.NotNull(Object.FindObjectOfType<EndingScreen>());
+            string screen = _host.Screen();
+            Assert.True(screen.IndexOf("\nEndingScreen") > screen.IndexOf("WorldMapScreen"));
+            Run(_host, "click #3 RaidNode\nwait 2");
+            Assert.Null(ScreenManager.Instance.GetScreen<MapViewer>());
+        }
+
         [Fact]
         public void HeartAtZeroLosesTheGame()
         {
@@ -179,7 +237,7 @@ namespace Game.Tests
             Assert.True(Node(6).IsDestructed);
             Assert.False(Node(7).IsDestructed);
             var destroyed = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<bool>>(PlayerProgressManager.Instance.DestructedNodes);
-            Assert.Equal(Enumerable.Range(1, 125).Select(i => i <= 6), destroyed);
+            Assert.Equal(Enumerable.Range(1, 128).Select(i => i <= 6), destroyed);
 
             Run(_host, "wait 30");
             Assert.True(Node(7).IsDestructed);
