@@ -108,7 +108,7 @@ namespace Host
 
         /// <summary>
         /// The active objects that show text, a picture (as &lt;sprite&gt;) or take clicks, indented by
-        /// hierarchy, under the screens and menus on the canvas.
+        /// hierarchy, under the screens and menus on the canvas; then the pointer's cursor.
         /// </summary>
         public string Screen()
         {
@@ -116,6 +116,11 @@ namespace Host
             foreach (GameObject root in Engine.RootObjects.ToArray())
             {
                 Describe(root.transform, 0, text);
+            }
+
+            if (Cursor.Current != null)
+            {
+                text.Append("cursor <").Append(Cursor.Current.name).AppendLine(">");
             }
 
             return text.ToString();
@@ -168,11 +173,19 @@ namespace Host
         /// <summary>A graphic shows when it and the canvas groups over it are not transparent.</summary>
         private static bool Visible(Graphic g) => g.enabled && g.color.a > 0 && g.GetComponentsInParent<CanvasGroup>().All(c => c.alpha > 0);
 
-        /// <summary>The sprite an image shows, unless it is a blank placeholder.</summary>
+        /// <summary>
+        /// The sprite an image shows, unless it is a blank placeholder or has no width; a partly
+        /// filled image shows how full it is.
+        /// </summary>
         private static string Sprite(Transform t)
         {
             Image image = t.GetComponent<Image>();
-            return image != null && Visible(image) && image.sprite != null && !Prefabs.IsPlaceholder(image.sprite) ? image.sprite.name : null;
+            if (image == null || !Visible(image) || image.sprite == null || Prefabs.IsPlaceholder(image.sprite) || image.rectTransform.rect.width <= 0)
+            {
+                return null;
+            }
+
+            return image.fillAmount < 1 ? $"{image.sprite.name} {Mathf.RoundToInt(image.fillAmount * 100)}%" : image.sprite.name;
         }
 
         private static bool OverClickable(Transform t) =>

@@ -4,7 +4,6 @@ using System.Linq;
 using AlvoRo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -19,15 +18,12 @@ namespace Host
             GameObject camera = Root(roots, "Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
             // A screen-space canvas: the size of the screen, with screen coordinates as its world ones.
-            var canvas = new GameObject("Canvas");
-            canvas.transform.SetParent(camera.transform, false);
+            GameObject canvas = Object.Instantiate(Resources.Load<GameObject>("Scene/Canvas"), camera.transform, false);
+            canvas.name = "Canvas";
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
-            canvas.AddComponent<Canvas>();
-            canvas.AddComponent<GraphicRaycaster>();
 
             Root(roots, "GameManager", typeof(GameManager));
-            Root(roots, "Loader", typeof(Loader));
             Root(roots, "ScreenManager", typeof(ScreenManager));
             Root(roots, "MenuManager", typeof(MenuManager));
             Root(roots, "SoundManager", typeof(SoundManager));
@@ -39,7 +35,6 @@ namespace Host
             Root(roots, "FxLabelManager", typeof(FxLabelManager));
             Root(roots, "TutorialManager", typeof(TutorialManager));
             Root(roots, "WorldMapFactory", typeof(WorldMapFactory));
-            Root(roots, "LoadingScreen", typeof(LoadingScreen));
             // The Steam root outlives a restart, so a rebuilt scene keeps the one it has.
             if (!Engine.RootObjects.Any(r => r.name == "SteamManager"))
             {

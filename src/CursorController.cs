@@ -56,7 +56,8 @@ namespace AlvoRo
 
         public void Remove(CursorMode mode)
         {
-            if (mode == CursorMode.None)
+            // Normal stays applied, as Awake sets it, so a handler leaving in Normal mode keeps it.
+            if (mode == CursorMode.None || mode == CursorMode.Normal)
             {
                 return;
             }

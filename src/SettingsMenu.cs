@@ -55,6 +55,8 @@ namespace AlvoRo {
 			buttonLang.onClick.AddListener(OnLangButtonClicked);
 			buttonCredits.onClick.AddListener(OnCreditsButtonClicked);
 			buttonStats.onClick.AddListener(OnStatsButtonClicked);
+			altBackButton.onClick.AddListener(OnCloseButtonClick);
+			_applyButton.onClick.AddListener(OnCloseButtonClick);
 			Singleton<LocalizationManager>.Instance.OnLangChanged += OnLangChanged;
 			OnLangChanged();
 			SettingsManager.GameSpeedChanged += OnGameSpeedChanged;

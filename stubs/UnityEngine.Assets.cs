@@ -42,10 +42,8 @@ namespace UnityEngine
             else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 string file = FindFile(path, ".json");
-                GameObject go = file != null
-                    ? Prefabs.Build(JObject.Parse(File.ReadAllText(file)), type)
-                    : Prefabs.Blank(Path.GetFileName(path), type);
-                asset = type == typeof(GameObject) ? go : go.GetComponent(type);
+                GameObject go = file != null ? Prefabs.Build(JObject.Parse(File.ReadAllText(file)), type) : null;
+                asset = go == null ? null : type == typeof(GameObject) ? go : go.GetComponent(type);
             }
             else
             {
@@ -128,19 +126,6 @@ namespace UnityEngine
                 ? Activator.CreateInstance(t, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 
-        /// <summary>A detached template of the type, its serialized fields filled with placeholders.</summary>
-        public static GameObject Blank(string name, Type type)
-        {
-            var go = new GameObject(name, null, true);
-            if (type != typeof(GameObject))
-            {
-                go.AddComponent(type);
-            }
-
-            FillAll(go);
-            return go;
-        }
-
         /// <summary>Fills every component of the hierarchy, as Unity's scene and prefab files would.</summary>
         public static void FillAll(GameObject go)
         {
@@ -188,6 +173,12 @@ namespace UnityEngine
             {
                 var go = new GameObject(name, isPrefab ? null : owner.transform, isPrefab);
                 Component c = type == typeof(GameObject) ? null : go.AddComponent(type);
+                // A blank graphic stands where the art would be placed, and keeps out of the pointer's way.
+                if (c is UI.Graphic graphic)
+                {
+                    graphic.raycastTarget = false;
+                }
+
                 if (depth < MaxDepth)
                 {
                     foreach (Component each in go.Components.ToArray())

@@ -880,9 +880,10 @@ namespace UnityEngine
             c.Destroyed = true;
         }
 
+        /// <summary>Trigger messages between colliders that have started, so their objects' Start comes first, as in Unity.</summary>
         private static void CheckTriggers()
         {
-            Collider2D[] colliders = Behaviours.OfType<Collider2D>().Where(c => c.Live).ToArray();
+            Collider2D[] colliders = Behaviours.OfType<Collider2D>().Where(c => c.Live && c.Started).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Length; i++)
             {

@@ -12,9 +12,11 @@ namespace Game.Tests
         private Battle _battle;
         private readonly Dictionary<int, MonsterAvatar> _monsters = new Dictionary<int, MonsterAvatar>();
 
+        private Host.GameHost _host;
+
         private void StartBattle(MercenaryType merc, params MonsterType[] monsters)
         {
-            Host.GameHost host = Boot();
+            Host.GameHost host = _host = Boot();
             Mercenaries.Instance.Unlock(merc);
             Mercenaries.Instance.CurrentMercenary = Mercenaries.Instance[merc];
             _raid = RaidData.GenerateFirstRaid();
@@ -48,6 +50,20 @@ namespace Game.Tests
 
             Assert.Equal(targets, hit.Count);
             Assert.Contains(_monsters.Keys.First(), weapon == WeaponType.Rifle1 ? hit : _monsters.Keys.ToHashSet());
+        }
+
+        [Fact]
+        public void HealthBarsShowTheDamagePreviewAndThePoison()
+        {
+            StartBattle(MercenaryType.Trooper, MonsterType.SpiderPoisonous);
+            Equip(WeaponType.Rifle1);
+            MonsterAvatar spider = _monsters.Values.Single();
+            Assert.Contains("bar_white", Line(_host, "BattlePanel(Clone)"));
+            Assert.Equal("", Line(_host, "PoisonBar"));
+
+            _battle.ActionOnPanel(spider.Id, UnityEngine.EventSystems.PointerEventData.InputButton.Left);
+            Assert.True(_raid.CurrentAvatar.ToxicLevel > 0);
+            Assert.Equal("PoisonBar <bar_poison>", Line(_host, "PoisonBar"));
         }
 
         [Fact]

@@ -153,6 +153,7 @@ namespace Game.Tests
 
             Click(UnityEngine.Object.FindObjectsOfType<BattlePanel>().First(), 1.5f);
             Assert.True(Raid.CurrentMerc.ActiveWeapon.CurrentAmmo < ammo);
+            Assert.Equal("attackCursor", Cursor.Current.name);
             Fight();
 
             Assert.Null(ScreenManager.Instance.GetScreen<BattleViewer>());
@@ -202,6 +203,16 @@ namespace Game.Tests
             Assert.Equal(149, HeartController.Instance.Heart);
         }
     
+
+        [Fact]
+        public void EscapeButtonBesideItsKeyHintEscapesIntoGameOver()
+        {
+            StartFirstRaid();
+            Assert.Equal("EscapeKeys: \"L\"", Line(_host, "EscapeKeys"));
+            Assert.Equal("MoveKeys: \"W / A / S / D\"", Line(_host, "MoveKeys"));
+            Run(_host, "click EscapeButton\nwait 3");
+            Assert.NotNull(MenuManager.Instance.GetOpenedMenu<GameOverMenu>());
+        }
 
         [Fact]
         public void TerminalSellsForCreditsOrClosesUnused()
@@ -313,8 +324,7 @@ namespace Game.Tests
             Run(_host, "hold W 0.5\nhold LeftArrow 1");
             Assert.True(content.anchoredPosition.y < before.y);
 
-            Input.mousePosition = start.transform.position;
-            Run(_host, "key Space\nwait 1");
+            Run(_host, "hold S 0.5\nkey Space\nwait 1");
             Assert.Equal(ContentType.Empty, start.Content.Type);
             Assert.True(VisibleRooms().Length > 1);
         }
@@ -382,7 +392,7 @@ namespace Game.Tests
             Room terminal = ExploreTo(ContentType.HealTerminal);
             Credits.Instance.Value = 0;
             Click(terminal);
-            Assert.Equal("normalCursor", Cursor.Current.name);
+            Assert.Equal("takeCursor", Cursor.Current.name);
 
             Run(_host, "click Window/Buy");
             Assert.Equal("unavailableCursor", Cursor.Current.name);

@@ -10,10 +10,13 @@ namespace Game.Tests
     public class StartTests : HostTest
     {
         [Fact]
-        public void FirstLaunchShowsTheIntroWhichSkipsIntoTheFirstRaid()
+        public void FirstLaunchShowsTheLogosThenTheIntroWhichSkipsIntoTheFirstRaid()
         {
-            GameHost host = Boot();
+            GameHost host = NewHost();
+            host.Start();
             Run(host, "wait 1");
+            Assert.Equal("Logo1 <logo1>", Line(host, "Logo1"));
+            Run(host, "wait 3");
             Assert.Contains("IntroScreen", host.Screen());
             Assert.Equal(1, PlayerProfile.LaunchCount);
 
@@ -90,12 +93,24 @@ namespace Game.Tests
             Run(host, "key Esc\nclick Window/Statistics\nwait 0.2");
             Assert.NotNull(MenuManager.Instance.GetOpenedMenu<TotalProgressMenu>());
             Assert.Null(MenuManager.Instance.GetOpenedMenu<CreditsMenu>());
+            Assert.Matches("^Time: \"00:00:[0-9]{2}\"$", Line(host, "Time"));
 
             GameHost next = NewHost();
             next.Start();
             Run(next, "wait 3");
             Assert.Equal(Lang.Russian, LocalizationManager.Instance.CurrentLang);
             Assert.Equal(0.75f, SettingsManager.MusicVolume, 3);
+        }
+
+        [Fact]
+        public void SettingsCloseWithBackOrOkOrEnter()
+        {
+            GameHost host = LaunchTwice();
+            foreach (string close in new[] { "click Window/Back", "click Window/Apply", "key Enter" })
+            {
+                Run(host, "click Settings\nwait 0.5\n" + close + "\nwait 0.5");
+                Assert.Null(MenuManager.Instance.GetOpenedMenu<SettingsMenu>());
+            }
         }
 
         [Fact]
@@ -197,6 +212,8 @@ namespace Game.Tests
             try
             {
                 GameHost host = Boot();
+                Assert.Equal($"BuildLabel: \"{BuildConfiguration.VersionText}\"", Line(host, "BuildLabel"));
+                Assert.Equal("FpsLabel: \"1.00x 60.0\"", Line(host, "FpsLabel"));
                 Run(host, "key F7");
                 Assert.EndsWith("[click]", Line(host, "ResetStats"));
                 Run(host, "key F7");
@@ -207,8 +224,9 @@ namespace Game.Tests
                 Debug.isDebugBuild = false;
             }
 
-            Boot();
+            GameHost release = Boot();
             Assert.Null(Object.FindObjectOfType<SteamDebug>());
+            Assert.Equal("", Line(release, "BuildLabel"));
         }
     }
 }

@@ -48,7 +48,9 @@ namespace Game.Tests
         public void RaidNodeStartsItsRaid()
         {
             OpenWorldMap(2);
-            Run(_host, "click #2 RaidNode\nwait 2");
+            Run(_host, "click #2 RaidNode\nwait 0.5");
+            Assert.Contains("LoadingScreen <loading>", _host.Screen());
+            Run(_host, "wait 1.5");
             Assert.NotNull(ScreenManager.Instance.GetScreen<MapViewer>());
             Assert.Equal(2, GameManager.Instance.GetRaidData().LevelNumber);
             Assert.Null(ScreenManager.Instance.GetScreen<WorldMapScreen>());
@@ -58,10 +60,15 @@ namespace Game.Tests
         public void StorylineNodeOpensTheDialogWhosePhrasesAdvanceAndWhoseCloseStartsTheRaid()
         {
             OpenWorldMap(1);
-            Run(_host, "key Enter\nwait 1");
+            Run(_host, "key Enter\nwait 0.3");
             Assert.NotNull(MenuManager.Instance.GetOpenedMenu<DialogMenu>());
-            Assert.Contains("Report 001.1", Line(_host, "visibleText"));
-            Run(_host, "wait 3\nclick DialogMenu\nwait 3");
+            string typing = Line(_host, "visibleText");
+            Run(_host, "click DialogMenu");
+            string phrase = Line(_host, "visibleText");
+            Assert.Contains("Report 001.1", phrase);
+            Assert.StartsWith(typing.TrimEnd('"'), phrase);
+            Assert.True(typing.Length < phrase.Length);
+            Run(_host, "click DialogMenu\nwait 3");
             Assert.Contains("Report 001.2", Line(_host, "visibleText"));
             Run(_host, "key Enter\nwait 3");
             Assert.Contains("Report 001.3", Line(_host, "visibleText"));
@@ -239,6 +246,8 @@ namespace Game.Tests
             var destroyed = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<bool>>(PlayerProgressManager.Instance.DestructedNodes);
             Assert.Equal(Enumerable.Range(1, 128).Select(i => i <= 6), destroyed);
 
+            Assert.Equal("[true,true]", PlayerProgressManager.Instance.GetDecoration("001"));
+            Assert.Equal("FirePoint1 <fire>", Line(_host, "FirePoint1"));
             Run(_host, "wait 30");
             Assert.True(Node(7).IsDestructed);
             Assert.Null(Object.FindObjectOfType<EndingScreen>());
