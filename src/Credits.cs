@@ -22,11 +22,11 @@ namespace AlvoRo
             get => _value;
             set
             {
-                int delta = value - _value;
+                var delta = value - _value;
                 SetValueSilent(value);
                 if (delta > 0)
                 {
-                    SteamAchievements.Instance?.RegisterGatherCredits(delta);
+                    SteamAchievements.Instance.RegisterGatherCredits(delta);
                 }
 
                 Changed(_value, delta);

@@ -17,8 +17,12 @@ namespace AlvoRo
         };
 
         /// <summary>
-        /// Puts the cursor in the middle of the screen.
+        /// Puts the cursor in the middle of the screen: locking it centres it, and unlocking leaves it there.
         /// </summary>
-        public static void CenterCursor() => Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+        public static void CenterCursor()
+        {
+            Cursor.lockState = CursorLockMode.Locked;
+            Cursor.lockState = CursorLockMode.None;
+        }
     }
 }

@@ -19,9 +19,9 @@ namespace AlvoRo
                 return default;
             }
 
-            float total = items.Sum(x => Math.Max(weight(x), 0));
-            float roll = Random.Range(0f, total);
-            foreach (T item in items)
+            var total = items.Sum(x => Math.Max(weight(x), 0));
+            var roll = Random.Range(0f, total);
+            foreach (var item in items)
             {
                 roll -= Math.Max(weight(item), 0);
                 if (roll < 0)

@@ -9,7 +9,7 @@ namespace AlvoRo
         /// </summary>
         public static bool HasFlag<T>(T value, T flag) where T : Enum
         {
-            long bits = Convert.ToInt64(flag);
+            var bits = Convert.ToInt64(flag);
             return (Convert.ToInt64(value) & bits) == bits;
         }
 

@@ -23,13 +23,13 @@ namespace AlvoRo
 
         private IEnumerator InitializeCoroutine()
         {
-            foreach (IInitializable service in _services.OrderByDescending(x => x.Priority))
+            foreach (var service in _services.OrderByDescending(x => x.Priority))
             {
                 service.Initialize();
                 yield return new WaitUntil(() => service.IsInitialized);
             }
 
-            foreach (InitializableMono mono in FindObjectsOfType<InitializableMono>())
+            foreach (var mono in FindObjectsOfType<InitializableMono>())
             {
                 yield return StartCoroutine(mono.InitializationCoroutine());
             }

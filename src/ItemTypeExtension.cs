@@ -11,7 +11,7 @@ namespace AlvoRo
         /// </summary>
         public static AmmoType GetAmmoType(this ItemType item)
         {
-            string name = item.ToString();
+            var name = item.ToString();
             return name.EndsWith(AmmoSuffix) && Enum.TryParse(name.Substring(0, name.Length - AmmoSuffix.Length), out AmmoType type)
                 ? type
                 : AmmoType.None;

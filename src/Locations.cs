@@ -39,7 +39,7 @@ namespace AlvoRo
 
         protected override void LoadData()
         {
-            string data = PlayerPrefs.GetString(Key, string.Empty);
+            var data = PlayerPrefs.GetString(Key, string.Empty);
             _unlocked = string.IsNullOrEmpty(data) ? new List<int>() : JsonConvert.DeserializeObject<List<int>>(data);
         }
     }

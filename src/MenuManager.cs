@@ -32,15 +32,15 @@ namespace AlvoRo
 
         private void Update()
         {
-            bool enter = Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter);
-            bool escape = Input.GetKeyDown(KeyCode.Escape);
+            var enter = Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter);
+            var escape = Input.GetKeyDown(KeyCode.Escape);
             if (!enter && !escape)
             {
                 return;
             }
 
             _opened.RemoveAll(x => x == null);
-            CommonMenu top = _opened.LastOrDefault();
+            var top = _opened.LastOrDefault();
             if (top != null)
             {
                 if (enter)
@@ -60,7 +60,7 @@ namespace AlvoRo
 
         public T OpenMenu<T>() where T : CommonMenu
         {
-            T menu = GetOpenedMenu<T>();
+            var menu = GetOpenedMenu<T>();
             if (menu == null)
             {
                 menu = Instantiate(Resources.Load<T>("Prefabs/" + typeof(T).Name), ScreenManager.CanvasTransform, false);

@@ -10,7 +10,7 @@ namespace AlvoRo
     /// </summary>
     public class Mercenary
     {
-        public const int MaxLevel = 4;
+        private const int MaxLevel = 4;
 
         private readonly MercenarySettings _settings;
         private readonly Dictionary<PerkType, Perk> _perks;
@@ -94,7 +94,7 @@ namespace AlvoRo
         public int GetResultDamage(Weapon weapon)
         {
             weapon = weapon ?? ActiveWeapon;
-            int damage = weapon == SecondaryWeapon ? _settings.AxeDamage[Level - 1] : weapon.Damage;
+            var damage = weapon == SecondaryWeapon ? _settings.AxeDamage[Level - 1] : weapon.Damage;
             return damage + (IsFavoriteWeapon(weapon.Type) ? BonusDamage : 0);
         }
 
@@ -106,13 +106,13 @@ namespace AlvoRo
         {
             Level = Math.Min(Level + 1, MaxLevel);
             ShowLevelUp = true;
-            SingletonSettings<Quests>.Instance?.RegisterEvent(QuestType.UpgradeMercenarie, 1);
-            SteamAchievements.Instance?.RegisterMercUpgrade();
+            SingletonSettings<Quests>.Instance.RegisterEvent(QuestType.UpgradeMercenarie, 1);
+            SteamAchievements.Instance.RegisterMercUpgrade();
         }
 
         public Weapon AddAndEquipWeapon(WeaponType type)
         {
-            Weapon weapon = Singleton<GlobalInventory>.Instance.AddWeapon(type);
+            var weapon = Singleton<GlobalInventory>.Instance.AddWeapon(type);
             EquipWeapon(weapon);
             return weapon;
         }
@@ -167,7 +167,7 @@ namespace AlvoRo
             IsUnlocked = IsUnlocked,
             IsHidden = IsHidden,
             ShowLevelUp = ShowLevelUp,
-            MainWeapon = MainWeapon?.Type ?? WeaponType.None,
+            MainWeapon = MainWeapon == null ? WeaponType.None : MainWeapon.Type,
             Perks = _perks.ToDictionary(x => x.Key, x => x.Value.Level)
         };
 
@@ -177,7 +177,7 @@ namespace AlvoRo
             IsUnlocked = data.IsUnlocked;
             IsHidden = data.IsHidden;
             ShowLevelUp = data.ShowLevelUp;
-            foreach (KeyValuePair<PerkType, int> perk in data.Perks)
+            foreach (var perk in data.Perks)
             {
                 _perks[perk.Key] = new Perk(SingletonSettings<Perks>.Instance[perk.Key], this, perk.Value);
             }

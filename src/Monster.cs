@@ -31,7 +31,7 @@ namespace AlvoRo
         /// <summary>
         /// Ammo that does a third of its damage to this monster.
         /// </summary>
-        [JsonProperty] public List<AmmoType> Resists { get; private set; } = new List<AmmoType>();
+        [JsonProperty] private List<AmmoType> Resists { get; set; } = new List<AmmoType>();
 
         public bool HasPoisonousAttacks => Abilities.Contains(AbilityType.Poisonous);
         public bool CanFreezeWeapon => Abilities.Contains(AbilityType.FreezeWeapon);

@@ -14,7 +14,7 @@ namespace AlvoRo
 
         public GameObject Get()
         {
-            GameObject go = _free.Count > 0 ? _free.Pop() : Instantiate(_prefab, transform, false);
+            var go = _free.Count > 0 ? _free.Pop() : Instantiate(_prefab, transform, false);
             go.SetActive(true);
             go.transform.SetAsLastSibling();
             return go;

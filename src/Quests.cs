@@ -28,7 +28,7 @@ namespace AlvoRo
 
         public void GainRewardForQuest(Quest quest)
         {
-            int slot = Array.IndexOf(_actual, quest);
+            var slot = Array.IndexOf(_actual, quest);
             if (slot < 0 || !quest.IsCompleted)
             {
                 return;
@@ -52,7 +52,7 @@ namespace AlvoRo
         {
             for (int i = 0; i < Slots; i++)
             {
-                Quest quest = _actual[i];
+                var quest = _actual[i];
                 if (amount <= 0 || !quest.Matches(type, target))
                 {
                     continue;
@@ -62,7 +62,7 @@ namespace AlvoRo
                 Save(i);
                 if (quest.IsCompleted)
                 {
-                    SteamAchievements.Instance?.RegisterQuestComplete();
+                    SteamAchievements.Instance.RegisterQuestComplete();
                     OnQuestCompleted(quest);
                 }
             }
@@ -73,7 +73,7 @@ namespace AlvoRo
         /// </summary>
         private Quest NewQuest()
         {
-            List<Quest> fresh = _templates.Where(t => _actual.All(a => a == null || a.Type != t.Type)).ToList();
+            var fresh = _templates.Where(t => _actual.All(a => a == null || a.Type != t.Type)).ToList();
             return (fresh.Count > 0 ? fresh : _templates).GetRandomElement().Copy();
         }
 
@@ -83,7 +83,7 @@ namespace AlvoRo
         {
             for (int i = 0; i < Slots; i++)
             {
-                string data = PlayerPrefs.GetString("Quests.data" + (i + 1), string.Empty);
+                var data = PlayerPrefs.GetString("Quests.data" + (i + 1), string.Empty);
                 _actual[i] = string.IsNullOrEmpty(data) ? null : JsonConvert.DeserializeObject<Quest>(data);
             }
 

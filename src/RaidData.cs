@@ -22,8 +22,8 @@ namespace AlvoRo
             CurrentMerc = SingletonSettings<Mercenaries>.Instance.CurrentMercenary;
             MaxSkillCooldown = CurrentMerc.SkillCooldown;
 
-            Monsters monsters = SingletonSettings<Monsters>.Instance;
-            Dictionary<MonsterType, int> table = location.Monsters.Where(x => !monsters.IsMonsterLocked(x.Key)).ToDictionary(x => x.Key, x => x.Value);
+            var monsters = SingletonSettings<Monsters>.Instance;
+            var table = location.Monsters.Where(x => !monsters.IsMonsterLocked(x.Key)).ToDictionary(x => x.Key, x => x.Value);
             Monsters = (table.Count > 0 ? table : location.Monsters).ToDictionary(x => monsters[x.Key], x => x.Value);
 
             CurrentAvatar = new PlayerAvatar(0, CurrentMerc, this);
@@ -71,11 +71,11 @@ namespace AlvoRo
         /// </summary>
         public static RaidData Generate(bool isFarm)
         {
-            PlayerProgressManager progress = Singleton<PlayerProgressManager>.Instance;
-            Locations locations = SingletonSettings<Locations>.Instance;
-            int level = isFarm ? progress.CurrentFarmRaidId : progress.CurrentRaidId;
-            Location location = isFarm ? locations.GetUnlocked().GetRandomElement() : locations.GetStoryLocation(level);
-            MapEvent mapEvent = MapEvent.Empty;
+            var progress = Singleton<PlayerProgressManager>.Instance;
+            var locations = SingletonSettings<Locations>.Instance;
+            var level = isFarm ? progress.CurrentFarmRaidId : progress.CurrentRaidId;
+            var location = isFarm ? locations.GetUnlocked().GetRandomElement() : locations.GetStoryLocation(level);
+            var mapEvent = MapEvent.Empty;
             if (Random.Range(0, 100) < location.MapEventChance)
             {
                 mapEvent = Enum.GetValues(typeof(MapEvent)).Cast<MapEvent>().Where(x => x != MapEvent.Empty).ToList().GetRandomElement();
@@ -89,9 +89,9 @@ namespace AlvoRo
         /// </summary>
         public static RaidData GenerateFirstRaid()
         {
-            PlayerProgressManager progress = Singleton<PlayerProgressManager>.Instance;
+            var progress = Singleton<PlayerProgressManager>.Instance;
             progress.CurrentRaidId = Math.Max(progress.CurrentRaidId, 1);
-            int level = progress.CurrentRaidId;
+            var level = progress.CurrentRaidId;
             return new RaidData(false, level, SingletonSettings<Locations>.Instance.GetStoryLocation(level), MapEvent.Empty);
         }
 
@@ -118,7 +118,7 @@ namespace AlvoRo
 
         public void UnfreezeWeapon()
         {
-            foreach (Weapon weapon in new[] { CurrentMerc.ActiveWeapon, CurrentMerc.MainWeapon, CurrentMerc.SecondaryWeapon }.Where(x => x != null))
+            foreach (var weapon in new[] { CurrentMerc.ActiveWeapon, CurrentMerc.MainWeapon, CurrentMerc.SecondaryWeapon }.Where(x => x != null))
             {
                 weapon.IsFreezed = false;
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 namespace AlvoRo
@@ -54,16 +53,15 @@ namespace AlvoRo
 
         public void DeactivateScreen<T>() where T : CommonScreen
         {
-            T screen = GetScreen<T>();
+            var screen = GetScreen<T>();
             if (screen == null || !_active.Remove(screen))
             {
                 return;
             }
 
-            MethodInfo hide = screen.GetType().GetMethod("Hide", Type.EmptyTypes);
-            if (hide != null)
+            if (screen is BattleViewer battleViewer)
             {
-                hide.Invoke(screen, null);
+                battleViewer.Hide();
             }
             else
             {
@@ -84,7 +82,7 @@ namespace AlvoRo
         public void SendKey(bool enter)
         {
             _active.RemoveAll(x => x == null);
-            CommonScreen top = _active.LastOrDefault();
+            var top = _active.LastOrDefault();
             if (top == null)
             {
                 return;

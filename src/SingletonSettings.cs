@@ -12,11 +12,7 @@ namespace AlvoRo
     {
         protected override void LoadSettings()
         {
-            TextAsset settings = Resources.Load<TextAsset>("Settings/" + typeof(T).Name);
-            if (settings != null)
-            {
-                JsonConvert.PopulateObject(settings.text, this);
-            }
+            JsonConvert.PopulateObject(Resources.Load<TextAsset>("Settings/" + typeof(T).Name).text, this);
         }
     }
 }

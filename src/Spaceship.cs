@@ -51,7 +51,7 @@ namespace AlvoRo
         /// </summary>
         public void AddCredits(int credits)
         {
-            int needed = _levels.Skip(_state.Level).Sum() - _state.Credits;
+            var needed = _levels.Skip(_state.Level).Sum() - _state.Credits;
             credits = Math.Min(Math.Min(credits, Singleton<Credits>.Instance.Value), needed);
             if (credits <= 0 || IsLastLevelReached)
             {
@@ -103,7 +103,7 @@ namespace AlvoRo
 
         protected override void LoadData()
         {
-            string data = PlayerPrefs.GetString(Key, string.Empty);
+            var data = PlayerPrefs.GetString(Key, string.Empty);
             _state = string.IsNullOrEmpty(data) ? new State() : JsonConvert.DeserializeObject<State>(data);
             GameManager.Instance.RaidEnded += OnRaidEnded;
         }

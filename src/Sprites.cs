@@ -4,8 +4,7 @@ using UnityEngine;
 namespace AlvoRo
 {
     /// <summary>
-    /// The game's sprites by name, from Resources "Sprites/&lt;name&gt;"; a name with no art gives a
-    /// blank sprite of that name.
+    /// The game's sprites by name, from Resources "Sprites/&lt;name&gt;".
     /// </summary>
     public static class Sprites
     {

@@ -23,7 +23,7 @@ namespace AlvoRo
         {
             if (tween != null && tween.IsActive())
             {
-                tween.Complete();
+                tween.Complete(withCallbacks);
             }
         }
 
@@ -33,20 +33,20 @@ namespace AlvoRo
         /// </summary>
         public static Tweener DOFly(this Transform transform, Vector3 destination, float duration, bool randomSide)
         {
-            Vector3 start = transform.position;
-            Vector3 path = destination - start;
+            var start = transform.position;
+            var path = destination - start;
             var normal = new Vector3(-path.y, path.x, 0) * 0.3f;
             if (randomSide ? Random.value < 0.5f : normal.y < 0)
             {
                 normal = -normal;
             }
 
-            Vector3 control = (start + destination) / 2 + normal;
-            float progress = 0;
+            var control = (start + destination) / 2 + normal;
+            var progress = 0f;
             return DOTween.To(() => progress, t =>
             {
                 progress = t;
-                float u = 1 - t;
+                var u = 1 - t;
                 transform.position = start * (u * u) + control * (2 * u * t) + destination * (t * t);
             }, 1f, duration).SetTarget(transform).SetEase(Ease.InOutQuad);
         }

@@ -149,7 +149,7 @@ namespace AlvoRo
 
         public Mercenary Owner { get; set; }
 
-        public MercenaryType OwnerType => Owner?.Type ?? MercenaryType.None;
+        public MercenaryType OwnerType => Owner == null ? MercenaryType.None : Owner.Type;
 
         public bool IsFreezed { get; set; }
 
@@ -169,6 +169,6 @@ namespace AlvoRo
 
         public bool CanBeReloaded() => !EndlessAmmo && CurrentAmmo < AmmoCapacity && TotalAmmo > CurrentAmmo;
 
-        public void Reload() => CurrentAmmo = System.Math.Min(AmmoCapacity, TotalAmmo);
+        public void Reload() => CurrentAmmo = Math.Min(AmmoCapacity, TotalAmmo);
     }
 }

@@ -24,7 +24,7 @@ namespace AlvoRo
         {
             if (_instance == null)
             {
-                string data = PlayerPrefs.GetString(Key, string.Empty);
+                var data = PlayerPrefs.GetString(Key, string.Empty);
                 _instance = string.IsNullOrEmpty(data) ? null : JsonConvert.DeserializeObject<WorldMapData>(data);
             }
 

@@ -30,28 +30,28 @@ namespace AlvoRo
 
         private static WorldMapData Generate()
         {
-            WorldMapSettings settings = SingletonSettings<WorldMapSettings>.Instance;
+            var settings = SingletonSettings<WorldMapSettings>.Instance;
             var data = new WorldMapData();
             for (int i = 1; i <= (WorldMapSettings.LastSectionIndex + 1) * 2; i++)
             {
                 data.Locations.Add(new WorldMapLocation { LocationIndex = i });
             }
 
-            List<BiomeSettings> biomes = settings.Biomes.OrderBy(x => x.AtStorylineStartIndex).ToList();
+            var biomes = settings.Biomes.OrderBy(x => x.AtStorylineStartIndex).ToList();
             var storylineSections = new HashSet<int>(settings.StorylineLocations.Select(x => x.Id / 2));
             WorldMapSection previous = null;
             for (int index = 0; index <= WorldMapSettings.LastSectionIndex; index++)
             {
                 var section = new WorldMapSection { SectionIndex = index, Type = WorldMapSectionType.End };
-                int chance = storylineSections.Contains(index) ? settings.SectionChanceToInvertDirectionAtStoryline : settings.SectionChanceToInvertDirection;
+                var chance = storylineSections.Contains(index) ? settings.SectionChanceToInvertDirectionAtStoryline : settings.SectionChanceToInvertDirection;
                 section.DirectionOfImage = Random.Range(0, 100) < chance ? WorldMapDirection.RightToLeft : WorldMapDirection.LeftToRight;
 
-                int biomeIndex = biomes.FindIndex(x => index >= x.AtStorylineStartIndex && index <= x.AtStorylineEndIndex);
+                var biomeIndex = biomes.FindIndex(x => index >= x.AtStorylineStartIndex && index <= x.AtStorylineEndIndex);
                 if (index < WorldMapSettings.LastSectionIndex && biomeIndex >= 0)
                 {
-                    BiomeSettings biome = biomes[biomeIndex];
+                    var biome = biomes[biomeIndex];
                     section.Type = biome.Type;
-                    BiomeSettings next = biomes.ElementAtOrDefault(biomeIndex + 1);
+                    var next = biomes.ElementAtOrDefault(biomeIndex + 1);
                     SectionalTransition transition = next == null || index != biome.AtStorylineEndIndex
                         ? null
                         : biome.Transitions.FirstOrDefault(x => x.NextSectionType == next.Type);

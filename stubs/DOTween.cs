@@ -305,6 +305,8 @@ namespace DG.Tweening
         private float _lastInsert;
         private float _position = -1;
 
+        internal static bool Silent;
+
         internal Sequence() => Engine.Add(this);
 
         internal void Insert(float at, Tween t)
@@ -330,7 +332,7 @@ namespace DG.Tweening
                 {
                     bool wasComplete = t.Completed;
                     t.Goto(Math.Min(p - start, t.FullDuration));
-                    if (t.Completed && !wasComplete)
+                    if (t.Completed && !wasComplete && !Silent)
                     {
                         Call(t.OnCompleteCallback);
                     }
@@ -339,7 +341,7 @@ namespace DG.Tweening
 
             foreach ((float time, TweenCallback callback) in _callbacks.ToArray())
             {
-                if (_position < time && p >= time)
+                if (_position < time && p >= time && !Silent)
                 {
                     Call(callback);
                 }
@@ -530,14 +532,19 @@ namespace DG.Tweening
 
         public static void Kill(this Tween t, bool complete = false) => t.Kill(complete);
 
-        public static void Complete(this Tween t)
+        public static void Complete(this Tween t) => t.Complete(true);
+
+        /// <summary>Without callbacks, a sequence's inner tweens and callbacks fire none on the way to its end.</summary>
+        public static void Complete(this Tween t, bool withCallbacks)
         {
             if (!t.Active || t.Completed)
             {
                 return;
             }
 
+            Sequence.Silent = !withCallbacks;
             t.Goto(t.FullDuration == float.PositiveInfinity ? t.Delay + t.DurationValue : t.FullDuration);
+            Sequence.Silent = false;
             Tween.Call(t.OnCompleteCallback);
             if (t.AutoKill)
             {

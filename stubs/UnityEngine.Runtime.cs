@@ -435,9 +435,31 @@ namespace UnityEngine
         Auto = 0
     }
 
+    public enum CursorLockMode
+    {
+        None,
+        Locked
+    }
+
     public static class Cursor
     {
+        private static CursorLockMode _lockState;
+
         public static Texture2D Current { get; private set; }
+
+        /// <summary>Locking the cursor puts the pointer at the centre of the window, where unlocking leaves it.</summary>
+        public static CursorLockMode lockState
+        {
+            get => _lockState;
+            set
+            {
+                _lockState = value;
+                if (value == CursorLockMode.Locked)
+                {
+                    Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+                }
+            }
+        }
 
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Current = texture;
     }

@@ -49,7 +49,11 @@ namespace Game.Tests
             _battle.ActionOnPanel(_monsters.Keys.First(), UnityEngine.EventSystems.PointerEventData.InputButton.Left);
 
             Assert.Equal(targets, hit.Count);
-            Assert.Contains(_monsters.Keys.First(), weapon == WeaponType.Rifle1 ? hit : _monsters.Keys.ToHashSet());
+            Assert.Subset(_monsters.Keys.ToHashSet(), hit);
+            if (weapon == WeaponType.Rifle1)
+            {
+                Assert.Contains(_monsters.Keys.First(), hit);
+            }
         }
 
         [Fact]
@@ -221,7 +225,7 @@ namespace Game.Tests
                     break;
             }
 
-            Assert.True(_raid.CurrentSkillCooldown == _raid.MaxSkillCooldown || _raid.CurrentSkillCooldown == 0);
+            Assert.Equal(_raid.MaxSkillCooldown, _raid.CurrentSkillCooldown);
         }
     }
 }

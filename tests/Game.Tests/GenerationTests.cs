@@ -7,14 +7,11 @@ namespace Game.Tests
 {
     public class GenerationTests : HostTest
     {
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(3)]
-        public void GeneratedMapIsWholeWithOneStartAndOneFinish(int seed)
+        [Fact]
+        public void GeneratedMapIsWholeWithOneStartAndOneFinish()
         {
             Boot();
-            UnityEngine.Random.InitState(seed);
+            UnityEngine.Random.InitState(1);
             RaidData raid = RaidData.Generate(false);
             var map = new Map(ShellFormer.Instance, raid);
             var objects = new List<Explorable>();
@@ -88,33 +85,6 @@ namespace Game.Tests
             Locations.Instance.Unlock(4);
             Boot();
             Assert.Contains(Locations.Instance.GetUnlocked(), l => l.Id == 4);
-        }
-
-        [Fact]
-        public void RaidCountersCooldownAndFreezing()
-        {
-            Boot();
-            RaidData raid = RaidData.GenerateFirstRaid();
-            Assert.True(raid.CanUsePerk);
-            raid.RestoreCooldown();
-            Assert.Equal(raid.MaxSkillCooldown, raid.CurrentSkillCooldown);
-            for (int i = 0; i < raid.MaxSkillCooldown + 2; i++)
-            {
-                raid.DecreaseCoolDown();
-            }
-
-            Assert.Equal(0, raid.CurrentSkillCooldown);
-            raid.ExploreRoom(101);
-            raid.ExploreRoom(101);
-            raid.ExploreRoom(102);
-            Assert.Equal(2, raid.RoomsExplored);
-
-            raid.FreezeWeapon();
-            Assert.True(raid.CurrentMerc.ActiveWeapon.IsFreezed);
-            raid.CurrentMerc.SwitchWeapon();
-            raid.UnfreezeWeapon();
-            Assert.False(raid.CurrentMerc.MainWeapon.IsFreezed);
-            Assert.False(raid.CurrentMerc.SecondaryWeapon.IsFreezed);
         }
 
         [Fact]

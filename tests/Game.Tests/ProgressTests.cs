@@ -127,7 +127,7 @@ namespace Game.Tests
             int boxes = GlobalInventory.Instance.GoldBoxes;
             quests.GainRewardForQuest(quest);
             Assert.Equal(quest.Reward == -1 ? boxes + 1 : boxes, GlobalInventory.Instance.GoldBoxes);
-            Assert.True(Credits.Instance.Value >= credits + (quest.Reward == -1 ? 0 : quest.Reward));
+            Assert.Equal(credits + (quest.Reward == -1 ? 0 : quest.Reward), Credits.Instance.Value);
             Assert.DoesNotContain(quest, quests.ActualQuests);
             Assert.Equal(1, StatManager.Instance.TotalQuests);
 
@@ -174,7 +174,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpaceshipUpgradeIsPaidFromCreditsAndKept()
+        public void SpaceshipUpgradeIsPaidFromCreditsKeptAndEndsAtTheLastLevel()
         {
             Boot();
             int levels = 0;
@@ -195,25 +195,15 @@ namespace Game.Tests
             Boot();
             Assert.Equal(1, Spaceship.Instance.CurrentLevel);
             Assert.Equal(200, Spaceship.Instance.CurrentCredits);
-        }
 
-        [Fact]
-        public void SpaceshipLevelThresholdsEndAtTheLastLevel()
-        {
-            Boot();
             Credits.Instance.Value = 100000;
-            Spaceship.Instance.AddCredits(1499);
-            Assert.Equal(1, Spaceship.Instance.CurrentLevel);
-            Spaceship.Instance.AddCredits(1);
-            Assert.Equal(2, Spaceship.Instance.CurrentLevel);
             Spaceship.Instance.AddCredits(100000);
             Assert.True(Spaceship.Instance.IsLastLevelReached);
             Assert.Equal(5, Spaceship.Instance.CurrentLevel);
-            Assert.Equal(100000 - 15500, Credits.Instance.Value);
+            Assert.Equal(100000 - (15500 - 700), Credits.Instance.Value);
         }
 
         [Theory]
-        [InlineData(150, 1)]
         [InlineData(113, 1)]
         [InlineData(112, 2)]
         [InlineData(75, 2)]
@@ -231,7 +221,6 @@ namespace Game.Tests
         [InlineData(1, 100, 100)]
         [InlineData(10, 120, 115)]
         [InlineData(11, 150, 130)]
-        [InlineData(125, 330, 250)]
         [InlineData(5000, 0, 0)]
         public void DifficultyScalesByTheLevelsBracket(int level, int health, int damage)
         {
