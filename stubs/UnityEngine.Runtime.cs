@@ -640,23 +640,11 @@ namespace UnityEngine
         [SerializeField] private bool m_OverrideSorting;
         [SerializeField] private int m_SortingOrder;
 
-        public bool overrideSorting
-        {
-            get => m_OverrideSorting;
-            set => m_OverrideSorting = value;
-        }
-
-        public int sortingOrder
-        {
-            get => m_SortingOrder;
-            set => m_SortingOrder = value;
-        }
-
         /// <summary>
         /// The order an object is drawn and hit in: that of its nearest canvas that overrides sorting,
         /// else 0; the stand-in's own helper, which the host also reads.
         /// </summary>
-        public static int SortingOrderOf(Transform t) => t.GetComponentsInParent<Canvas>().FirstOrDefault(c => c.overrideSorting)?.sortingOrder ?? 0;
+        public static int SortingOrderOf(Transform t) => t.GetComponentsInParent<Canvas>().FirstOrDefault(c => c.m_OverrideSorting)?.m_SortingOrder ?? 0;
     }
 
     public sealed class CanvasGroup : Behaviour
