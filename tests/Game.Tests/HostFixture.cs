@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
@@ -22,6 +23,30 @@ namespace Game.Tests
             host.Start();
             host.Execute("wait 3");
             return host;
+        }
+
+        /// <summary>The warnings, errors and exceptions logged while the action runs.</summary>
+        protected static List<string> Problems(Action action)
+        {
+            var problems = new List<string>();
+            UnityEngine.Application.LogCallback collect = (message, stack, type) =>
+            {
+                if (type != UnityEngine.LogType.Log)
+                {
+                    problems.Add(message);
+                }
+            };
+            UnityEngine.Application.logMessageReceived += collect;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                UnityEngine.Application.logMessageReceived -= collect;
+            }
+
+            return problems;
         }
 
         /// <summary>Carries out the host's commands, one to a line.</summary>

@@ -9,25 +9,7 @@ namespace Game.Tests
         [Fact]
         public void LoaderLoadsEverySettingsClassAndSingletonWithoutError()
         {
-            var errors = new System.Collections.Generic.List<string>();
-            UnityEngine.Application.LogCallback collect = (message, stack, type) =>
-            {
-                if (type != UnityEngine.LogType.Log)
-                {
-                    errors.Add(message);
-                }
-            };
-            UnityEngine.Application.logMessageReceived += collect;
-            try
-            {
-                Boot();
-            }
-            finally
-            {
-                UnityEngine.Application.logMessageReceived -= collect;
-            }
-
-            Assert.Empty(errors);
+            Assert.Empty(Problems(() => Boot()));
             Assert.NotNull(WorldMapSettings.Instance);
             Assert.Equal((WorldMapSettings.LastSectionIndex + 1) * 2, WorldMapManager.Instance.Locations.Count);
             Assert.NotNull(Spaceship.Instance);

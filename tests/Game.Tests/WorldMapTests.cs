@@ -166,25 +166,7 @@ namespace Game.Tests
         [Fact]
         public void WinningRaid125WalksToTheSpaceshipAndShowsTheEnding()
         {
-            var errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback collect = (message, stack, type) =>
-            {
-                if (type == LogType.Exception)
-                {
-                    errors.Add(message);
-                }
-            };
-            Application.logMessageReceived += collect;
-            try
-            {
-                WinRaid(125);
-            }
-            finally
-            {
-                Application.logMessageReceived -= collect;
-            }
-
-            Assert.Empty(errors);
+            Assert.Empty(Problems(() => WinRaid(125)));
             Assert.NotNull(Object.FindObjectOfType<EndingScreen>());
         }
 
