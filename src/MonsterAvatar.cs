@@ -89,9 +89,9 @@ namespace AlvoRo
         }
 
         /// <summary>
-        /// Starts from a base of 1, so resist and miss reductions are integer-divided before the
-        /// attacker's damage is multiplied in. With no perks, a 1/3 resist gives 0 and the hit does
-        /// no damage. Disabling perks also skips the resist.
+        /// Starts from a base of 1, which a resist divides by 3 and a miss by 2 before the
+        /// attacker's damage is multiplied in: a resisted hit does a third of the damage, a miss
+        /// half. Disabling perks also skips the resist.
         /// </summary>
         public IncomingDamage GetActualDamage(PlayerAvatar attacker, bool isCritAttack, bool isMissAttack)
         {

@@ -403,18 +403,23 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 }
         };
 
-        public static int width { get; private set; } = 1920;
+        // As Unity's player, a launch starts with the size and mode last set: they are kept in PlayerPrefs.
+        public static int width => PlayerPrefs.GetInt("Screen.Width", 1920);
 
-        public static int height { get; private set; } = 1080;
+        public static int height => PlayerPrefs.GetInt("Screen.Height", 1080);
 
-        public static bool fullScreen { get; set; } = true;
+        public static bool fullScreen
+        {
+            get => PlayerPrefs.GetInt("Screen.FullScreen", 1) == 1;
+            set => PlayerPrefs.SetInt("Screen.FullScreen", value ? 1 : 0);
+        }
 
         public static Resolution[] resolutions => (Resolution[])Available.Clone();
 
         public static void SetResolution(int w, int h, bool fullscreen)
         {
-            width = w;
-            height = h;
+            PlayerPrefs.SetInt("Screen.Width", w);
+            PlayerPrefs.SetInt("Screen.Height", h);
             fullScreen = fullscreen;
         }
     }

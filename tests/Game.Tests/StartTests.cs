@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using AlvoRo;
 using Host;
@@ -95,11 +96,15 @@ namespace Game.Tests
             Assert.Null(MenuManager.Instance.GetOpenedMenu<CreditsMenu>());
             Assert.Matches("^Time: \"00:00:[0-9]{2}\"$", Line(host, "Time"));
 
+            // The size is the data folder's: a launch from another one starts at the default.
+            _ = new GameHost(Path.Combine(DataPath, "other"));
+            Assert.Equal(1920, Screen.width);
             GameHost next = NewHost();
             next.Start();
             Run(next, "wait 3");
             Assert.Equal(Lang.Russian, LocalizationManager.Instance.CurrentLang);
             Assert.Equal(0.75f, SettingsManager.MusicVolume, 3);
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
         }
 
         [Fact]
