@@ -23,6 +23,7 @@ namespace AlvoRo
 
         public void Init(Mercenary merc)
         {
+            Unsubscribe();
             _currentMercenary = merc;
             _isInitilized = true;
 

@@ -119,6 +119,7 @@ namespace AlvoRo
             bar.gameObject.SetActive(true);
 
             contentIcon.sprite = monsterSpHolder.GetSprite("unit_" + key);
+            contentIcon.transform.localPosition = new Vector3(contentIcon.transform.localPosition.x, 0);
             contentIcon.SetNativeSize();
 
             caption.text = LocalizationManager.Instance.Get("monster." + key);

@@ -142,6 +142,7 @@ namespace AlvoRo
             _typicalHalls.Remove(id);
             _typicalRooms.Remove(id);
             _singleRooms.Remove(id);
+            _corridors.Remove(id);
             _content.Add(new Content(id, ContentType.Finish, string.Empty));
             OnContentAdded(id, ContentType.Finish, string.Empty);
         }
@@ -249,8 +250,8 @@ namespace AlvoRo
                 }
             }
 
-            // With no dead ends this uses a typical room or corridor; a corridor chosen here is
-            // not removed from _corridors, since that list is built later.
+            // With no dead ends this uses a typical room or corridor; CreateFinish removes either
+            // from its list.
             if (greatestId == -1)
             {
                 return _typicalRooms.Count > 0 ? _typicalRooms.GetRandomElement() : _corridors.GetRandomElement();

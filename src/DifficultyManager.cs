@@ -44,8 +44,8 @@ namespace AlvoRo
                 }
             }
             
-            // A level past the last tier gets 0, which scales the damage to 0.
-            return 0;
+            // A level past the last tier uses the last tier.
+            return _levels[_levels.Count - 1].DamageModifier;
         }
         
         public int ModifiedHealth(int orig, int levelNum)
@@ -68,8 +68,8 @@ namespace AlvoRo
                 }
             }
             
-            // As with damage, a level past the last tier gives 0 health.
-            return 0;
+            // As with damage, a level past the last tier uses the last tier.
+            return _levels[_levels.Count - 1].HealthModifier;
         }
     }
 }

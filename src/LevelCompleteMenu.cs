@@ -52,8 +52,8 @@ namespace AlvoRo
 
         public void SetGoldboxChance( int goldbox )
         {
-            // Percent chance per slot of the special reward; a roll that is not above it, from 0
-            // to 99, gives the special item.
+            // Percent chance per slot of the special reward; a roll below it, from 0 to 99, gives
+            // the special item.
             _goldboxChance = goldbox;
         }
         
@@ -162,7 +162,7 @@ namespace AlvoRo
                 ItemType type;
                 // Farm raids replace the goldbox with the configured farm reward and exclude the
                 // goldbox and antidotes from the spinning icons.
-                if ( Random.Range( 0, 100 ) > _goldboxChance )
+                if ( Random.Range( 0, 100 ) >= _goldboxChance )
                 {
                     type = SingletonSettings<Items>.Instance.GetRandomLootItem().Type;
                 }

@@ -54,10 +54,10 @@ namespace AlvoRo
     private void PrepareConfiguration()
     {
       _config.SetVolumeLimit(_raidData.CurrentLocation.MinRooms, _raidData.CurrentLocation.MaxRooms);
-      // Range(0,100) gives 0..99, and <= makes a chance of 0 still succeed 1 time in 100.
+      // Range(0,100) gives 0..99, so a chance of 0 never succeeds and 100 always does.
       _config.NeedAmmoTerminal =
-        Random.Range(0, 100) <= _raidData.CurrentLocation.AmmoTerminalChance;
-      _config.NeedHealTerminal = Random.Range(0, 100) <= _raidData.CurrentLocation.HealTerminalChance;
+        Random.Range(0, 100) < _raidData.CurrentLocation.AmmoTerminalChance;
+      _config.NeedHealTerminal = Random.Range(0, 100) < _raidData.CurrentLocation.HealTerminalChance;
       // Farm raids use a flat 40% antidote chance. Other raids use the per-level value from
       // AntidoteTerminalData.
       if (_raidData.IsFarm)

@@ -309,13 +309,13 @@ namespace AlvoRo
 
         private void SpecialAttack()
         {
-            if (_data.CanRessurectAllies)
+            if (_data.CanRessurectAllies && GetCorpses().Count > 0)
             {
                 RessurectAllies();
                 return;
             }
             
-            if (_data.CanHealAllies)
+            if (_data.CanHealAllies && GetAliveAllies().Count > 0)
             {
                 HealAllies();
                 return;
@@ -338,7 +338,7 @@ namespace AlvoRo
         {
             List<MonsterAvatar> corpses = GetCorpses();
 
-            // Relies on CanSpecialAttack having found at least one corpse.
+            // SpecialAttack comes here only when there is at least one corpse.
             MonsterAvatar corpse = corpses.GetRandomElement();
             
             OnNeedRessurect(corpse.Id);

@@ -165,6 +165,7 @@ namespace AlvoRo
                     terminalName = "antidote";
                     break;
             }
+            _icon.enabled = true;
             SetSprite(_icon, Sprites.GetSprite("terminal_" + terminalName));
             Type = terminalType;
         }

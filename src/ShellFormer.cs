@@ -43,10 +43,12 @@ public class ShellFormer : Singleton<ShellFormer>
     var doorCount = _maxVolume;
 
     // A failed MainCircle clears that preset's joints, so HasFreeJoints filters it out next time.
-    // If no preset has free joints, GetRandomElement gets an empty list.
+    // If no preset has free joints, growth stops short of the budget.
     while (doorCount > 0 && TotalInsertedPresetsVolume < _maxVolume)
     {
       var list = _insertedPresets.Where(x => x.HasFreeJoints()).ToList();
+      if (list.Count == 0)
+        break;
 
       if (MainCircle(list.GetRandomElement()))
         --doorCount;

@@ -39,6 +39,7 @@ namespace AlvoRo
             _currentAmmo = ammoType;
             desc.text = Singleton<LocalizationManager>.Instance.Get("ui.terminal.buyammo");
             contentIcon.sprite = Sprites.GetSprite("item_" + _currentAmmo.ToString().ToLower());
+            contentIcon.enabled = true;
             contentIcon.SetNativeSize();
             availableCount.text = SingletonSettings<Items>.Instance[_currentAmmo].Value.ToString();
             UpdateButtonState();
@@ -50,6 +51,7 @@ namespace AlvoRo
 
             desc.text = Singleton<LocalizationManager>.Instance.Get("ui.terminal.restorehealth");
             contentIcon.sprite = Sprites.GetSprite("item_medkit");
+            contentIcon.enabled = true;
             contentIcon.SetNativeSize();
             availableCount.text = string.Empty;
             UpdateButtonState();
@@ -61,6 +63,7 @@ namespace AlvoRo
             _currentMode = TerminalMode.Antidote;
             desc.text = Singleton<LocalizationManager>.Instance.Get("ui.terminal.restorehealth");
             contentIcon.sprite = Sprites.GetSprite("item_antidotesmall");
+            contentIcon.enabled = true;
             contentIcon.SetNativeSize();
             availableCount.text = string.Empty;
             UpdateButtonState();
@@ -144,20 +147,23 @@ namespace AlvoRo
         }
 
         /// <summary>
-        /// Waits for the heal and flying animations before reporting the purchase. The unsubscribe
-        /// before subscribing keeps only one handler attached across repeated checks.
+        /// Waits for the heal and flying animations before reporting the purchase. It unsubscribes
+        /// first, so the handler stays attached only while it waits, and the block lifts on report.
         /// </summary>
         private void CloseAfterAntidote()
         {
+            ParticleManager.Instance.AnimationsEnded -= CloseAfterAntidote;
             if (ParticleManager.Instance.IsHealingAnimationActive ||
                 FlyingObjsManager.Instance.IsBusy)
             {
                 _block = true;
-                ParticleManager.Instance.AnimationsEnded -= CloseAfterAntidote;
                 ParticleManager.Instance.AnimationsEnded += CloseAfterAntidote;
             }
             else
+            {
+                _block = false;
                 OnTerminalClosed(true);
+            }
         }
         
         private void OnDestroy()

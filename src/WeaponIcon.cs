@@ -74,7 +74,7 @@ namespace AlvoRo {
 			DOTween.To(() => _currentAmmo, SetAmmoText, _nextAmmo, 0.3f).SetEase(Ease.Linear);
 			transform.DOScale(1.15f, 0.2f).SetLoops(2, LoopType.Yoyo);
 			if (hideOnComplete) {
-				yield return _canvasGroup.DOFade(0, 0.3f).SetDelay(0.5f).SetEase(Ease.Linear);
+				yield return _canvasGroup.DOFade(0, 0.3f).SetDelay(0.5f).SetEase(Ease.Linear).WaitForCompletion();
 			}
 		}
 

@@ -31,6 +31,8 @@ namespace AlvoRo
         /// </summary>
         public void Init(Battle battle)
         {
+            if (_raidData != null)
+                OnDisable();
             _battle = battle;
             _raidData = _battle.RaidData;
             _mercenary = _raidData.CurrentMerc;
@@ -104,6 +106,7 @@ namespace AlvoRo
             }
             else
             {
+                reloadGO.SetActive(false);
                 if (TutorialManager.CanShowTutorial("tutorial_3"))
                 {
                     TutorialManager.Instance.ShowTutorial("tutorial_3", GetComponent<RectTransform>());

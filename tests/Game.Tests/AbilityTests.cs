@@ -70,6 +70,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RessurecterWithAnotherAbilityUsesThatOneWhileThereIsNoCorpse()
+        {
+            Spawn(MonsterType.Ghoul);
+            MonsterAvatar reviver = Spawn(MonsterType.ScorderRessurecter);
+            Monsters.Instance[MonsterType.ScorderRessurecter].Abilities.Add(AbilityType.FreezeWeapon);
+
+            Assert.True(TurnUntil(reviver, AbilityType.FreezeWeapon));
+        }
+
+        [Fact]
         public void MinionSpawnerSpawnsItsDoubleShellType()
         {
             MonsterAvatar spawner = Spawn(MonsterType.GhoulMinionSpawner);

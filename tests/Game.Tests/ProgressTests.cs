@@ -203,7 +203,7 @@ namespace Game.Tests
         [InlineData(1, 100, 100)]
         [InlineData(10, 120, 115)]
         [InlineData(11, 150, 130)]
-        [InlineData(5000, 0, 0)]
+        [InlineData(5000, 450, 320)]
         public void DifficultyScalesByTheLevelsBracket(int level, int health, int damage)
         {
             Boot();

@@ -217,7 +217,7 @@ namespace Game.Tests
         [Fact]
         public void TerminalSellsForCreditsOrClosesUnused()
         {
-            StartFirstRaid(2);
+            StartFirstRaid(5);
             Room terminal = ExploreTo(ContentType.HealTerminal);
             Assert.NotNull(terminal);
             Credits.Instance.Value = 0;
@@ -388,7 +388,7 @@ namespace Game.Tests
         [Fact]
         public void CursorTakesTheModeOfWhatThePointerIsOver()
         {
-            StartFirstRaid(2);
+            StartFirstRaid(5);
             Room terminal = ExploreTo(ContentType.HealTerminal);
             Credits.Instance.Value = 0;
             Click(terminal);
