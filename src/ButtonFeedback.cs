@@ -35,5 +35,11 @@ namespace AlvoRo
             // cancelled.
             feedbackSeq.Restart();
         }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            feedbackSeq.Kill();
+        }
     }
 }

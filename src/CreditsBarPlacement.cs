@@ -31,7 +31,7 @@ namespace AlvoRo
                 {
                     // Reuses the position of a bar already in the scene so the counter stays put
                     // across screens.
-                    var oldBar = FindObjectsOfType<CreditsBar>().LastOrDefault(x => x != this);
+                    var oldBar = FindObjectsOfType<CreditsBar>().LastOrDefault(x => x.Transform != bar);
                     if (oldBar != null)
                     {
                         bar.position = oldBar.Transform.position;

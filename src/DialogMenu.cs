@@ -254,6 +254,10 @@ namespace AlvoRo
             if ( newSprite != settings.LastSprite )
             {
                 StopAnimation( settings );
+            }
+
+            if ( newSprite != settings.LastSprite && !string.IsNullOrEmpty( newSprite ) )
+            {
                 image.transform.localPosition = settings.StartPos;
                 image.color                   = _startImageColor;
             }

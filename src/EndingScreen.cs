@@ -67,7 +67,7 @@ namespace AlvoRo
 
 		private IEnumerator ClosingCoroutine()
 		{
-			yield return _fade.DOFade(2, 1.7f).SetEase(Ease.Linear).SetUpdate(true).Play().WaitForCompletion();
+			yield return _fade.DOFade(1, 1.7f).SetEase(Ease.Linear).SetUpdate(true).Play().WaitForCompletion();
 			yield return new WaitForSecondsRealtime(1);
 			
 			if (_onComplete != null)

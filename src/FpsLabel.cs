@@ -33,7 +33,7 @@ public class FpsLabel : MonoBehaviour
 
             fpsTextLabel.text = $"{Time.timeScale:F2}x {_currentFps:F1}";
             fpsTextLabel.color = _currentFps >= 30 ? Color.green :
-                _currentFps > 10 ? Color.red : Color.yellow;
+                _currentFps > 10 ? Color.yellow : Color.red;
 
             _lastCountTime = Time.unscaledTime;
             _frames = Time.frameCount;

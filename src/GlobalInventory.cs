@@ -66,7 +66,7 @@ namespace AlvoRo
         [Obsolete]
         public Dictionary<WeaponType, int> GetFilteredWeapons(WeaponGroup filterGroup)
         {
-            return _weapons.GroupBy(x => x.Type).ToDictionary(x => x.Key, x => x.Count());
+            return _weapons.Where(x => x.Group == filterGroup).GroupBy(x => x.Type).ToDictionary(x => x.Key, x => x.Count());
         }
         
         public List<Weapon> GetWeapons(WeaponGroup filterGroup)

@@ -131,9 +131,9 @@ namespace AlvoRo
                 var data2 = data;
                 data = B64X.Decrypt(data2, EncryptionPassword);
                 _unlockedMonsters.AddRange(data.Split(' ').Select(l => (MonsterType)Convert.ToInt32(l)).ToArray());
-
-                LoadViewedMonsters();
             }
+
+            LoadViewedMonsters();
 
             foreach (var monster in _initialMonsters)
             {

@@ -123,7 +123,8 @@ namespace AlvoRo {
 
 		private void OnDragGoldboxEnded()
 		{
-			TryOpenGoldBox(false);
+			if (_canMoveGoldbox)
+				TryOpenGoldBox(false);
 		}
 
 		private void TryOpenGoldBox(bool fromKeyboard)
@@ -196,7 +197,7 @@ namespace AlvoRo {
 			shine.gameObject.SetActive(true);
 			shine.color = new Color(1f, 1f, 1f, 0f);
 			shine.DOFade(1f, 0.9f);
-			shine.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+			shine.transform.localRotation = Quaternion.identity;
 			Tweener rotateTweener = shine.transform.DOLocalRotate(new Vector3(0f, 0f, 180f), 3.8f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
 			yield return new WaitForSeconds(0.3f);
 			whitefade.gameObject.SetActive(true);

@@ -248,6 +248,10 @@ namespace AlvoRo
 
         public void OnButtonClicked()
         {
+            // One claim at a time: the next Init enables the button again.
+            if (!button.enabled)
+                return;
+            button.enabled = false;
             StartCoroutine(ProcessAnimateNewQuest());
         }
 

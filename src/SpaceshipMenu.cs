@@ -82,6 +82,7 @@ namespace AlvoRo
             {
                 rewardBgs[i].sprite = normalRewardBg;
                 rewardIcons[i].gameObject.SetActive(true);
+                rewardIcons[i].enabled = true;
                 rewardIcons[i].sprite = Sprites.GetSprite("item_" + rewards[i].Type.ToString().ToLower());
                 rewardIcons[i].SetNativeSize();
                 switch (rewards[i].Kind)

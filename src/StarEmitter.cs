@@ -18,6 +18,7 @@ namespace AlvoRo
 
 		private void OnEnable()
 		{
+			StopAllCoroutines();
 			StartCoroutine(ProcessAnimateStar());
 		}
 
@@ -38,6 +39,7 @@ namespace AlvoRo
 
 				if (current == stars.Count)
 				{
+					yield return new WaitForSeconds(0.05f);
 					ChangeStarPosToRandom();
 
 					current = 0;

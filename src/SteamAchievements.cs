@@ -39,7 +39,7 @@ public class SteamAchievements : MonoBehaviour
         new Achievement(AchievementType.ByAllMeans, SteamStat.SearchedCorpses, 150, "By All Means", "Search 150 corpses"),
         new Achievement(AchievementType.BaneOfCrates, SteamStat.BrokenCrates, 50, "Bane Of Crates", "Break 50 crates"),
         new Achievement(AchievementType.Butcher, SteamStat.KilledEnemies, 1000, "Butcher", "Kill 1000 enemies"),
-        new Achievement(AchievementType.GunnerFromHell, SteamStat.KilledEnemiesMachineGun, 250, "Butcher", "Kill 250 monsters with a machine gun"),
+        new Achievement(AchievementType.GunnerFromHell, SteamStat.KilledEnemiesMachineGun, 250, "Gunner From Hell", "Kill 250 monsters with a machine gun"),
         new Achievement(AchievementType.VacationFund, SteamStat.EarnedCredits, 5000, "Vacation Fund", "Earn 5000 credits"),
         new Achievement(AchievementType.MasterKiller, SteamStat.KilledEnemies, 2500, "Master Killer", "Kill 2500 monsters"),
         new Achievement(AchievementType.GhostBuster, SteamStat.KilledGhosts, 100, "Ghost Buster", "Kill 100 ghosts"),
@@ -183,13 +183,13 @@ public class SteamAchievements : MonoBehaviour
                 bool done;
                 foreach (Achievement achievement in Achievements)
                 {
-                    // Steam's state replaces local IsAchieved, including unlocks still waiting to
+                    // Steam's state replaces local IsAchieved, except unlocks still waiting to
                     // sync.
                     bool ret = SteamUserStats.GetAchievement(achievement, out done);
 
                     if (ret)
                     {
-                        achievement.IsAchieved = done;
+                        achievement.IsAchieved = done || achievement.NeedSync;
                         achievement.Name = SteamUserStats.GetAchievementDisplayAttribute(achievement, "name");
                         achievement.Description = SteamUserStats.GetAchievementDisplayAttribute(achievement, "desc");
                     }
@@ -277,8 +277,8 @@ public class SteamAchievements : MonoBehaviour
             achievement.NeedSync = true;
         }
 
-        // No CheckStats here, so LockedAndLoaded is only checked on a later event that calls it.
         IncreaseStat(SteamStat.LevelUps);
+        CheckStats();
     }
 
     public void RegisterGatherCredits(int val)

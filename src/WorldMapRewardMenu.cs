@@ -78,7 +78,7 @@ namespace AlvoRo
             _shine.gameObject.SetActive(true);
             _shine.color = new Color(1, 1, 1, 0);
             _shine.DOFade(1, .9f);
-            _shine.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            _shine.transform.localRotation = Quaternion.identity;
             var rotateTweener = _shine.transform.DOLocalRotate(new Vector3(0, 0, 180), 3.8f, RotateMode.Fast)
                 .SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
             yield return new WaitForSeconds(0.3f);

@@ -236,6 +236,8 @@ namespace AlvoRo
             // before.
             if (!_started)
             {
+                // The mode is kept at once, so Start places the icon for it.
+                _workMode = mode;
                 _queuedAction = () => Init(mode, merc, instantFarmButton);
                 return;
             }
@@ -423,13 +425,13 @@ namespace AlvoRo
         private void CreateTrackPoints()
         {
             // Each track segment joins a node to the next one in the list, so the last node never
-            // starts a segment. Segments are skipped for destroyed nodes, for nodes that already
-            // have one, and for ids above 124.
+            // starts a segment. Segments are skipped at a destroyed node on either end, for nodes
+            // that already have one, and for ids above 124.
             for (int i = 0; i < _nodes.Count - 1; i++)
             {
                 var startNode = _nodes[i];
 
-                if (startNode.IsDestructed)
+                if (startNode.IsDestructed || _nodes[i + 1].IsDestructed)
                 {
                     continue;
                 }

@@ -295,6 +295,10 @@ namespace UnityEngine.UI
             }
         }
 
+        protected virtual void OnDestroy()
+        {
+        }
+
         public virtual void OnPointerEnter(PointerEventData eventData)
         {
         }
