@@ -191,7 +191,10 @@ namespace AlvoRo {
 		private void OnEnable() {
 			if (button != null) {
 				button.enabled = true;
-				// The first-click handler is hooked on each enable and unhooked when it runs.
+				// Handlers left from a disable before the clicks ran are dropped, so a reused card
+				// hooks the first-click handler once.
+				button.onClick.RemoveListener(OnButtonClickedFirst);
+				button.onClick.RemoveListener(OnButtonClickedSecond);
 				button.onClick.AddListener(OnButtonClickedFirst);
 			}
 		}
