@@ -254,12 +254,12 @@ namespace AlvoRo
             if ( newSprite != settings.LastSprite )
             {
                 StopAnimation( settings );
-            }
-
-            if ( newSprite != settings.LastSprite && !string.IsNullOrEmpty( newSprite ) )
-            {
-                image.transform.localPosition = settings.StartPos;
-                image.color                   = _startImageColor;
+                // An emptied id keeps the image where it is, so it slides out from there.
+                if ( !string.IsNullOrEmpty( newSprite ) )
+                {
+                    image.transform.localPosition = settings.StartPos;
+                    image.color                   = _startImageColor;
+                }
             }
 
             if ( string.IsNullOrEmpty( newSprite ) )
