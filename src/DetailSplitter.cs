@@ -30,7 +30,7 @@ namespace AlvoRo {
             // and GetObject returns null for them.
             _idCounter = 100;
             // The scan in RegisterObjects only covers indices 2..997 of this 1000x1000 grid.
-            _canvas = new int[1000, 1000];
+            _canvas = new int[ShellFormer.CanvasWidth, ShellFormer.CanvasHeight];
             _objects = new List<Explorable>();
 
             var settings = Resources.LoadAll<ExplorableSettings>("ExplorableSettings/");
@@ -222,11 +222,11 @@ namespace AlvoRo {
         /// changes nothing. On success the area is set to 0 so the piece cannot be claimed again.
         /// </summary>
         private bool CanApply(ExplorableType type, int stX, int stY, int width, int height) {
-            var empty = (int)type;
+            var typeCode = (int)type;
 
             for (var i = stX; i < stX + width; i++) {
                 for (var j = stY; j > stY - height; j--) {
-                    if (_former.Canvas[i, j] != empty) {
+                    if (_former.Canvas[i, j] != typeCode) {
                         return false;
                     }
                 }
@@ -234,7 +234,7 @@ namespace AlvoRo {
 
             for (var i = stX; i < stX + width; i++) {
                 for (var j = stY; j > stY - height; j--) {
-                    _former.Canvas[i, j] = 0;
+                    _former.Canvas[i, j] = Preset.EmptyCell;
                 }
             }
             return true;

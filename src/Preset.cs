@@ -77,10 +77,10 @@ namespace AlvoRo
             HorizontalJoints.Clear();
             VerticalJoints.Clear();
 
-            var brd0 = int.MaxValue;
-            var brd1 = 0;
-            var brd2 = int.MaxValue;
-            var brd3 = 0;
+            var minX = int.MaxValue;
+            var maxX = 0;
+            var minY = int.MaxValue;
+            var maxY = 0;
 
             for (var y = 0; y < Height; y++)
             {
@@ -88,31 +88,31 @@ namespace AlvoRo
                 {
                     if (Body[x, y] >= 1)
                     {
-                        if (brd0 > x)
-                            brd0 = x;
-                        if (brd2 > y)
-                            brd2 = y;
-                        if (brd1 < x)
-                            brd1 = x;
-                        if (brd3 < y)
-                            brd3 = y;
+                        if (minX > x)
+                            minX = x;
+                        if (minY > y)
+                            minY = y;
+                        if (maxX < x)
+                            maxX = x;
+                        if (maxY < y)
+                            maxY = y;
                     }
 
                     // Two adjacent -1 cells in a row form a VerticalJoint, and two stacked -2
                     // cells in a column form a HorizontalJoint. Three -1 cells in a row yield two
                     // overlapping joints.
-                    if (Body[x, y] == -1 && x + 1 < Width && Body[x + 1, y] == -1)
+                    if (Body[x, y] == JointVert && x + 1 < Width && Body[x + 1, y] == JointVert)
                     {
                         VerticalJoints.Add(new JunctionPoint(x, y, x + 1, y));
                     }
-                    else if (Body[x, y] == -2 && y + 1 < Height && Body[x, y + 1] == -2)
+                    else if (Body[x, y] == JointHoriz && y + 1 < Height && Body[x, y + 1] == JointHoriz)
                     {
                         HorizontalJoints.Add(new JunctionPoint(x, y, x, y + 1));
                     }
                 }
             }
-            InnerWidth = brd1 - brd0 + 1;
-            InnerHeight = brd3 - brd2 + 1;
+            InnerWidth = maxX - minX + 1;
+            InnerHeight = maxY - minY + 1;
         }
 
         /// <summary>
@@ -155,13 +155,13 @@ namespace AlvoRo
                     result.Body[x, y] = temp[y, result.Width - 1 - x];
 
                     // A joint's orientation turns with the piece, so -1 and -2 trade places.
-                    if (result.Body[x, y] == -1)
+                    if (result.Body[x, y] == JointVert)
                     {
-                        result.Body[x, y] = -2;
+                        result.Body[x, y] = JointHoriz;
                     }
-                    else if (result.Body[x, y] == -2)
+                    else if (result.Body[x, y] == JointHoriz)
                     {
-                        result.Body[x, y] = -1;
+                        result.Body[x, y] = JointVert;
                     }
                 }
             }
@@ -223,13 +223,13 @@ namespace AlvoRo
                 {
                     var item = Body[j, i];
 
-                    if (item == 0)
+                    if (item == EmptyCell)
                     {
                         result.Append(".");
                         continue;
                     }
 
-                    if (item == -1)
+                    if (item == JointVert)
                     {
                         result.Append("+");
                         continue;
@@ -261,7 +261,7 @@ namespace AlvoRo
             {
                 for (var j = 0; j < result.Width; j++)
                 {
-                    result.Body[j, i] = isVertical ? -1 : -2;
+                    result.Body[j, i] = isVertical ? JointVert : JointHoriz;
                 }
             }
 

@@ -80,7 +80,7 @@ namespace AlvoRo
                     break;
             }
 
-            transform.localPosition = new Vector3(Explorable.X * 16 + fix.x, (1000 - Explorable.Y) * 16 + fix.y, 0);
+            transform.localPosition = new Vector3(Explorable.X * 16 + fix.x, (ShellFormer.CanvasHeight - Explorable.Y) * 16 + fix.y, 0);
         }
 
         /// <summary>
@@ -272,14 +272,13 @@ namespace AlvoRo
 
             var parent = icon.GetComponent<RectTransform>();
             var animationInstance = Instantiate(animationPrefab, parent, false);
-            // This local shadows the Component.transform property for the rest of the method.
-            var transform = animationInstance.GetComponent<RectTransform>();
+            var animationTransform = animationInstance.GetComponent<RectTransform>();
 
-            transform.offsetMax = Vector2.zero;
-            transform.offsetMin = Vector2.zero;
+            animationTransform.offsetMax = Vector2.zero;
+            animationTransform.offsetMin = Vector2.zero;
 
             animationInstance.GetComponent<Animator>().runtimeAnimatorController = animationController;
-            Animations = transform;
+            Animations = animationTransform;
             partsToHide.Add(animationInstance);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AlvoRo;
 using Newtonsoft.Json;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -18,8 +17,8 @@ public class ShellFormer : Singleton<ShellFormer>
   public const int CanvasWidth = 1000;
   public const int CanvasHeight = 1000;
 
-  public readonly int[,] Canvas = new int[1000, 1000];
-  public readonly Preset[,] PresetCanvas = new Preset[1000, 1000];
+  public readonly int[,] Canvas = new int[CanvasWidth, CanvasHeight];
+  public readonly Preset[,] PresetCanvas = new Preset[CanvasWidth, CanvasHeight];
   private readonly List<Preset> _mapPresets = new List<Preset>();
   private readonly List<InsertedPreset> _insertedPresets = new List<InsertedPreset>();
 
@@ -42,7 +41,7 @@ public class ShellFormer : Singleton<ShellFormer>
 
     var doorCount = _maxVolume;
 
-    // A failed MainCircle clears that preset's joints, so HasFreeJoints filters it out next time.
+    // A failed TryJoinPreset clears that preset's joints, so HasFreeJoints filters it out next time.
     // If no preset has free joints, growth stops short of the budget.
     while (doorCount > 0 && TotalInsertedPresetsVolume < _maxVolume)
     {
@@ -50,7 +49,7 @@ public class ShellFormer : Singleton<ShellFormer>
       if (list.Count == 0)
         break;
 
-      if (MainCircle(list.GetRandomElement()))
+      if (TryJoinPreset(list.GetRandomElement()))
         --doorCount;
     }
 
@@ -70,7 +69,7 @@ public class ShellFormer : Singleton<ShellFormer>
     for (var i = 0; i < CanvasHeight; i++)
     for (var j = 0; j < CanvasWidth; j++)
     {
-      Canvas[j, i] = 0;
+      Canvas[j, i] = Preset.EmptyCell;
       PresetCanvas[j, i] = null;
     }
 
@@ -83,7 +82,7 @@ public class ShellFormer : Singleton<ShellFormer>
   /// Tries one join onto a random placed preset. Returns false and strips all its joints when no
   /// candidate fits, so a dead-end preset is never picked again.
   /// </summary>
-  private bool MainCircle(InsertedPreset insertedPreset)
+  private bool TryJoinPreset(InsertedPreset insertedPreset)
   {
     var horOption = new List<AvailablePreset>();
     var verOption = new List<AvailablePreset>();
@@ -119,10 +118,10 @@ public class ShellFormer : Singleton<ShellFormer>
         }
     }
 
-    var h = horOption.Count > 0;
-    var v = verOption.Count > 0;
+    var hasHorizontal = horOption.Count > 0;
+    var hasVertical = verOption.Count > 0;
 
-    if (!v && !h)
+    if (!hasVertical && !hasHorizontal)
     {
       insertedPreset.HorizontalJoints.Clear();
       insertedPreset.VerticalJoints.Clear();
@@ -131,7 +130,7 @@ public class ShellFormer : Singleton<ShellFormer>
 
     // When both orientations have candidates, each is picked about half the time; otherwise the
     // one that exists is used.
-    var vertical = v && (!h || Random.value > 0.5f);
+    var vertical = hasVertical && (!hasHorizontal || Random.value > 0.5f);
 
     AvailablePreset preset;
     if (vertical)
@@ -179,7 +178,7 @@ public class ShellFormer : Singleton<ShellFormer>
   }
 
   /// <summary>
-  /// Checks every cell of the candidate's footprint at the offset MainCircle will use. A cell may
+  /// Checks every cell of the candidate's footprint at the offset TryJoinPreset will use. A cell may
   /// be covered if the canvas is empty or an unused joint. A -3 canvas cell only accepts -3, -1 or
   /// -2 from the candidate. Indexes are not clamped, so placements near the grid edge can go out of
   /// range.
@@ -216,13 +215,13 @@ public class ShellFormer : Singleton<ShellFormer>
     {
       var canvasElement = Canvas[offsetX + j, offsetY + i];
 
-      if (canvasElement == -3)
+      if (canvasElement == Preset.Filler)
       {
         var bodyElement = preset.Body[j, i];
-        if (bodyElement == -3 || bodyElement == -1 || bodyElement == -2)
+        if (bodyElement == Preset.Filler || bodyElement == Preset.JointVert || bodyElement == Preset.JointHoriz)
           continue;
       }
-      else if (canvasElement == 0 || canvasElement == -1 || canvasElement == -2)
+      else if (canvasElement == Preset.EmptyCell || canvasElement == Preset.JointVert || canvasElement == Preset.JointHoriz)
         continue;
 
       return false;
@@ -245,7 +244,7 @@ public class ShellFormer : Singleton<ShellFormer>
     {
       var x = Mathf.Clamp(startX + j, 0, 999);
       var y = Mathf.Clamp(startY + i, 0, 999);
-      if (mapPreset.Body[j, i] == 0 || mapPreset.Body[j, i] == -1 || mapPreset.Body[j, i] == -2)
+      if (mapPreset.Body[j, i] == Preset.EmptyCell || mapPreset.Body[j, i] == Preset.JointVert || mapPreset.Body[j, i] == Preset.JointHoriz)
         continue;
 
       Canvas[x, y] = mapPreset.Body[j, i];
@@ -272,12 +271,12 @@ public class ShellFormer : Singleton<ShellFormer>
   /// </summary>
   private void RemoveUnusedJoints()
   {
-    for (var i = 0; i < 1000; i++)
-    for (var j = 0; j < 1000; j++)
-      if (Canvas[j, i] == -1 ||
-          Canvas[j, i] == -2)
+    for (var i = 0; i < CanvasHeight; i++)
+    for (var j = 0; j < CanvasWidth; j++)
+      if (Canvas[j, i] == Preset.JointVert ||
+          Canvas[j, i] == Preset.JointHoriz)
       {
-        Canvas[j, i] = 0;
+        Canvas[j, i] = Preset.EmptyCell;
         PresetCanvas[j, i] = null;
       }
   }
@@ -303,17 +302,16 @@ public class ShellFormer : Singleton<ShellFormer>
       presetUsage.Remove(kind);
     }
 
-    Func<AvailablePreset, float> func = preset => preset.Preset.Weight;
-    return DropManager<AvailablePreset>.GenerateDrop(list, func);
+    return DropManager<AvailablePreset>.GenerateDrop(list, preset => preset.Preset.Weight);
   }
 
   protected override void LoadData()
   {
-    var presetsJson = Resources.LoadAll<PresetPrefab>("MapPresets");
+    var prefabs = Resources.LoadAll<PresetPrefab>("MapPresets");
     _mapPresets.Clear();
     // Each prefab expands into all of its variants. _mapPresets[0] becomes the seed room placed by
     // Generate.
-    _mapPresets.AddRange(presetsJson.SelectMany(Preset.GenerateVariants));
+    _mapPresets.AddRange(prefabs.SelectMany(Preset.GenerateVariants));
   }
 }
 }
