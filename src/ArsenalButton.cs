@@ -89,7 +89,7 @@ namespace AlvoRo
 
         private void OnMenuClosed(CommonMenu menu)
         {
-            if (menu is InventoryMenu inventory)
+            if (menu is InventoryMenu)
             {
                 // Re-runs Init after inventory closes, since the armor or weapon may have changed
                 // there.

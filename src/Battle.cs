@@ -44,7 +44,7 @@ namespace AlvoRo
         public event Action<int, MonsterAvatar> OnMonsterAdded = (i, monsterAvatar) => {};
         public event Action<int> OnMonsterRemoved = i => {};
         public event Action<int> OnCorpseRemoved = i => {};
-        public event Action<int, int, bool, bool> OnMonsterAttacked= (i, damage, critically, missesa) => {};
+        public event Action<int, int, bool, bool> OnMonsterAttacked= (i, damage, critically, missed) => {};
         public event Action<int> OnMonsterTurnedIntoCorpse = i => { };
         public event Action<int, ItemType> OnItemAdded = (i, type) => {};
         public event Action<int, ItemType> OnItemTurnToMoney = (i, type) => { };
@@ -110,7 +110,7 @@ namespace AlvoRo
             if (CanUsePerk())
             {
                 SingletonSettings<Quests>.Instance.RegisterEvent(QuestType.UseSpecialPerk, 1);
-                TryUsedPerk();
+                ApplyPerk();
                 SoundManager.Instance.ActivePerk();
             }
             else
@@ -119,7 +119,7 @@ namespace AlvoRo
             }
         }
 
-        private void TryUsedPerk()
+        private void ApplyPerk()
         {
             // A roll at or below SkillRepeatChance leaves the cooldown as it is, so the perk can
             // be used again at once. For example, a chance of 0.25 repeats about one use in four.

@@ -226,7 +226,7 @@ namespace AlvoRo {
 				StartCoroutine(OnAmmoClicked());
 			}
 			else if (CardType == CardType.Credits) {
-				FlyingObjsManager.Instance.SpawnCredits(bars[0].GetIconTransform.position, 5);
+				FlyingObjsManager.Instance.SpawnCredits(bars[0].IconTransform.position, 5);
 				// Only moves the displayed credits. The real credits were already added silently
 				// in Open.
 				Credits.Instance.AddValueFake(_creditsValue);
@@ -258,7 +258,7 @@ namespace AlvoRo {
 			var weapon = GlobalInventory.Instance.GetWeaponForAmmo(_item.GetAmmoType());
 			// Waits for the whole badge animation, fade-out included, before the hide click is
 			// allowed.
-			yield return StartCoroutine(weaponIcon.AnimateAmmo(weapon, bars[0].GetIconTransform, _item.Value, true));
+			yield return StartCoroutine(weaponIcon.AnimateAmmo(weapon, bars[0].IconTransform, _item.Value, true));
 			button.enabled = true;
 			button.onClick.AddListener(OnButtonClickedSecond);
 			_ammoAnimation = false;

@@ -42,9 +42,9 @@ namespace AlvoRo
             _corridors = new List<int>();
         }
 
-        public void Init(DetailSplitter nSplitter, RaidData data)
+        public void Init(DetailSplitter splitter, RaidData data)
         {
-            _splitter = nSplitter;
+            _splitter = splitter;
             _raidData = data;
             // Must run before the splitter creates rooms, or the room lists stay empty.
             _splitter.OnRoomCreated += OnRoomCreated;
@@ -171,11 +171,11 @@ namespace AlvoRo
             int id = _corridors.GetRandomElement();
             _corridors.Remove(id);
             // Only ammo terminals carry an id, naming the ammo type they sell.
-            string couponId = terminalType == ContentType.AmmoTerminal
+            string contentId = terminalType == ContentType.AmmoTerminal
                 ? Items.Instance.GetRandomAmmo().Type.ToString()
                 : string.Empty;
-            _content.Add(new Content(id, terminalType, couponId));
-            OnContentAdded(id, terminalType, couponId);
+            _content.Add(new Content(id, terminalType, contentId));
+            OnContentAdded(id, terminalType, contentId);
         }
         
         private void FillTypicalRooms()

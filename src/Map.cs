@@ -1,5 +1,4 @@
 using System;
-using AlvoRo;
 using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;

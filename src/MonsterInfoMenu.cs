@@ -1,5 +1,4 @@
 using System.Linq;
-using AlvoRo;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -53,43 +52,36 @@ namespace AlvoRo {
 			// Monster values.
 			monsterHealth.text = SingletonSettings<DifficultyManager>.Instance.ModifiedHealth(Monster.Health, LevelNumber).ToString();
 			monsterDamage.text = SingletonSettings<DifficultyManager>.Instance.ModifiedDamage(Monster.Damage, LevelNumber).ToString();
-			Image[] array = abilityIcons;
-			foreach (Image image in array)
+			foreach (Image image in abilityIcons)
 			{
 				image.gameObject.SetActive(false);
 			}
-			int num = 0;
-			TextMeshProUGUI[] array2 = abilityDescs;
-			foreach (TextMeshProUGUI textMeshProUGUI in array2)
+			int slot = 0;
+			foreach (TextMeshProUGUI abilityDesc in abilityDescs)
 			{
-				textMeshProUGUI.gameObject.SetActive(false);
-			}
-			Image[] array3 = abilityIcons;
-			foreach (Image image2 in array3)
-			{
-				image2.gameObject.SetActive(false);
+				abilityDesc.gameObject.SetActive(false);
 			}
 			// Slots are filled in ability order; a monster with more abilities than abilityDescs
 			// or abilityIcons entries throws an index error.
 			foreach (AbstractAbility item in Monster.Abilities.Select(AbilityFactory.Create))
 			{
-				abilityDescs[num].text = Singleton<LocalizationManager>.Instance.Get(item.DescriptionId);
-				abilityIcons[num].sprite = Sprites.GetSprite(item.Icon);
-				abilityIcons[num].gameObject.SetActive(true);
-				abilityDescs[num].gameObject.SetActive(true);
-				num++;
+				abilityDescs[slot].text = Singleton<LocalizationManager>.Instance.Get(item.DescriptionId);
+				abilityIcons[slot].sprite = Sprites.GetSprite(item.Icon);
+				abilityIcons[slot].gameObject.SetActive(true);
+				abilityDescs[slot].gameObject.SetActive(true);
+				slot++;
 			}
 			// With no abilities the whole group is hidden and the placeholder shown instead, so
 			// the hidden slots never leave an empty frame.
 			if (Monster.Abilities.Count == 0)
 			{
-				monsterNoAbilities.gameObject.SetActive(true);
-				abilitiesGroup.gameObject.SetActive(false);
+				monsterNoAbilities.SetActive(true);
+				abilitiesGroup.SetActive(false);
 			}
 			else
 			{
-				monsterNoAbilities.gameObject.SetActive(false);
-				abilitiesGroup.gameObject.SetActive(true);
+				monsterNoAbilities.SetActive(false);
+				abilitiesGroup.SetActive(true);
 			}
 		}
 	}

@@ -12,7 +12,7 @@ namespace AlvoRo
         [SerializeField] private TextMeshProUGUI value;
         [SerializeField] private SpriteHolder dmgSpHolder;
 
-        public RectTransform GetIconTransform => icon.GetComponent<RectTransform>();
+        public RectTransform IconTransform => icon.GetComponent<RectTransform>();
 
         public void Init(string iconName, int val, Color valColor)
         {

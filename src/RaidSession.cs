@@ -1,4 +1,3 @@
-using AlvoRo;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -55,7 +54,7 @@ namespace AlvoRo
       IsEnded = true;
     }
 
-    private void OnBattleStarted(int roomId, List<MonsterType> panels)
+    private void OnBattleStarted(int roomId, List<MonsterType> monsters)
     {
       _mapScreen.ApplyFade();
       Data.UnfreezeWeapon();
@@ -63,7 +62,7 @@ namespace AlvoRo
       if (Data.CurrentMerc.MainWeapon != null)
         Data.CurrentMerc.MainWeapon.Reload();
       
-      _battleController = new BattleController(Data, panels);
+      _battleController = new BattleController(Data, monsters);
       _battleController.OnBattleEnded += OnBattleEnded;
       _battleController.PlayerDied += OnPlayerDied;
       _battleController.Init();

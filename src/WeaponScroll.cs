@@ -44,11 +44,9 @@ namespace AlvoRo
         return;
       }
 
-      var weapon = selected.Weapon;
-      var mercType = weapon.OwnerType;
       // A weapon whose owner is this mercenary is already equipped, so the same button toggles it
       // off.
-      if (mercType == _mercenary.Type)
+      if (selected.Weapon.OwnerType == _mercenary.Type)
       {
         _mercenary.UneqipWeapon();
       }

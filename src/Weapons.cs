@@ -26,8 +26,7 @@ namespace AlvoRo
         {
             get
             {
-                WeaponType weaponType = (WeaponType) System.Enum.Parse(typeof(WeaponType), type);
-                return this[weaponType];
+                return this[(WeaponType) System.Enum.Parse(typeof(WeaponType), type)];
             }
         }
 
