@@ -47,9 +47,9 @@ namespace AlvoRo
             IsDestructed = isDestructed;
             RaidId = raidId;
 
-            // Nodes above raid 125 and nodes that have already been destroyed are switched off at
+            // Nodes past the last node and nodes that have already been destroyed are switched off at
             // once.
-            if (RaidId > 125 || IsDestructed)
+            if (RaidId > WorldMapSettings.LastNodeIndex || IsDestructed)
             {
                 Hide(true);
             }

@@ -55,7 +55,7 @@ namespace AlvoRo
 			_textField.maxVisibleCharacters = Int32.MaxValue;
 			yield return new WaitForSecondsRealtime(2);
 
-			SecondBlock();
+			ShowLastStep();
 		}
 
 		private void OnCloseButtonClick()
@@ -80,7 +80,7 @@ namespace AlvoRo
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			// The first click finishes typing. Later clicks go to SecondBlock.
+			// The first click finishes typing. Later clicks go to ShowLastStep.
 			if (_textTween != null)
 			{
 				_textTween.SafeComplete(true);
@@ -88,14 +88,14 @@ namespace AlvoRo
 			}
 			else
 			{
-				SecondBlock();
+				ShowLastStep();
 			}
 		}
 
 		/// <summary>
 		/// Flags make repeated calls slide _iPain once and add the click listener once.
 		/// </summary>
-		private void SecondBlock()
+		private void ShowLastStep()
 		{
 			if (!_iPainShown)
 			{

@@ -31,10 +31,10 @@ namespace AlvoRo
 
         private void OnRaidEnded(bool victory)
         {
-            RaidData rd = GameManager.Instance.GetRaidData();
-            // Any loss costs a heart; a win costs one too unless it is a non-farm raid on level
-            // 125.
-            if (!victory || rd == null || rd.IsFarm || rd.LevelNumber != 125)
+            RaidData raidData = GameManager.Instance.GetRaidData();
+            // Any loss costs a heart; a win costs one too unless it is a non-farm raid on the last
+            // level.
+            if (!victory || raidData == null || raidData.IsFarm || raidData.LevelNumber != WorldMapSettings.LastNodeIndex)
             {
                 Heart--;
             }

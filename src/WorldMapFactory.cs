@@ -45,33 +45,29 @@ namespace AlvoRo
             var prefabs = _sectionPanelPrefabs.Where(x => x.WorldMapSectionType == worldMapSection.Type).ToList();
             // VariantNumber must lie inside the per-type list, or indexing throws.
             var prefab = prefabs[worldMapSection.VariantNumber];
-            var new_section = Instantiate(prefab);
-            new_section.Init(worldMapSection);
-            return new_section;
+            var section = Instantiate(prefab);
+            section.Init(worldMapSection);
+            return section;
         }
 
         public WorldMapFarmRaidButton CreateFarmRaidButton()
         {
-            var new_button = Instantiate(_worldMapFarmRaidButtonPrefab);
-            return new_button;
+            return Instantiate(_worldMapFarmRaidButtonPrefab);
         }
 
         public WorldMapRaidButton CreateRaidButton()
         {
-            var new_button = Instantiate(_worldMapRaidButtonPrefab);
-            return new_button;
+            return Instantiate(_worldMapRaidButtonPrefab);
         }
 
         public WorldMapRewardButton CreateRewardButton()
         {
-            var new_button = Instantiate(_worldMapRewardButtonPrefab);
-            return new_button;
+            return Instantiate(_worldMapRewardButtonPrefab);
         }
 
         public WorldMapStorylinePanel CreateStorylineButton()
         {
-            var new_button = Instantiate(_worldMapStorylinePanelPrefab);
-            return new_button;
+            return Instantiate(_worldMapStorylinePanelPrefab);
         }
 
         public RectTransform CreateTrackPoints()

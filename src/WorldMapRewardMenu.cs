@@ -32,11 +32,9 @@ namespace AlvoRo
 
             foreach (var cardRewardSettings in _rewardLocationSettings.Cards)
             {
-                var obj = cardRewardSettings;
-                var data = SingletonSettings<Cards>.Instance.GetCardInfo(obj.Id, obj.CardType);
+                var data = SingletonSettings<Cards>.Instance.GetCardInfo(cardRewardSettings.Id, cardRewardSettings.CardType);
                 // Every reward card is created with the fixed value 100 in the second parameter.
-                var rew = new CardInfo(data.Id, 100, data.Type, data.Rarity);
-                _rewards.Add(rew);
+                _rewards.Add(new CardInfo(data.Id, 100, data.Type, data.Rarity));
             }
 
             _rewards.Reverse();
@@ -56,10 +54,7 @@ namespace AlvoRo
             {
                 foreach (var reversedCard in _reversedCards)
                 {
-                    var result = false;
-                    if (reversedCard != null)
-                        result = reversedCard.TryClick();
-                    if (result)
+                    if (reversedCard != null && reversedCard.TryClick())
                         break;
                 }
             }
@@ -134,8 +129,7 @@ namespace AlvoRo
                 return null;
 
             var card = _cardPool.Get().GetComponent<Card>();
-            var ci = _rewards[index];
-            card.SetModel(ci, true);
+            card.SetModel(_rewards[index], true);
             return card;
         }
 

@@ -116,10 +116,10 @@ namespace AlvoRo
         {
             var currentRaidId = Singleton<PlayerProgressManager>.Instance.CurrentRaidId;
             
-            // At raid 7 the wave appears only after its introduction has both started and
+            // At the first wave node the wave appears only after its introduction has both started and
             // finished. Otherwise the introduction is driven by the dialog flow through
             // IntroduceWave.
-            if (currentRaidId == 7)
+            if (currentRaidId == WorldMapSettings.WaveNode1)
             {
                 if (Singleton<PlayerProgressManager>.Instance.WaveIntroStarted 
                     && Singleton<PlayerProgressManager>.Instance.WaveIntroFinished)
@@ -137,8 +137,8 @@ namespace AlvoRo
         {
             var currentRaidId = Singleton<PlayerProgressManager>.Instance.CurrentRaidId;
             
-            // The wave exists only for raid ids 7 to 14.
-            if (currentRaidId >= 7 && currentRaidId < 15)
+            // The wave exists only from the first wave node up to the one before the second.
+            if (currentRaidId >= WorldMapSettings.WaveNode1 && currentRaidId < WorldMapSettings.WaveNode2)
             {
                 _wave = Instantiate(_wavePrefab, _waveParent);
                 _wave.Init(introduction, OnIntroductionCompleted);
@@ -179,16 +179,16 @@ namespace AlvoRo
             // section widths to the left.
             int step = raidId / 2;
             
-            if (raidId > 7)
+            if (raidId > WorldMapSettings.WaveNode1)
             {
-                if (raidId <= 15)
+                if (raidId <= WorldMapSettings.WaveNode2)
                 {
                     step -= 3;
                 }
                 
                 // Keeps the shift between 0 and 60 sections. Raids 7 and below always start
                 // unscrolled.
-                step = Mathf.Clamp(step, 0, 60);
+                step = Mathf.Clamp(step, 0, WorldMapSettings.StopMovingSectionIndex);
             }
             else
             {
@@ -210,21 +210,21 @@ namespace AlvoRo
             // The return value is the number of sectors to scroll after completing the current
             // raid. For example, raid 9 scrolls one sector and raid 10 scrolls none; raid 15
             // scrolls four at once; above 15 only odd ids below 120 scroll one.
-            if (raidId < 15)
+            if (raidId < WorldMapSettings.WaveNode2)
             {
-                if (raidId >= 7)
+                if (raidId >= WorldMapSettings.WaveNode1)
                 {
                     return raidId % 2;
                 }
                 
                 return 0;
             }
-            if (raidId == 15)
+            if (raidId == WorldMapSettings.WaveNode2)
             {
                 return 4;
             }
             
-            var canMove = raidId % 2 == 1 && raidId < 120;
+            var canMove = raidId % 2 == 1 && raidId < WorldMapSettings.StopNodeIndex;
             
             return canMove ? 1 : 0;
         }
@@ -354,9 +354,9 @@ namespace AlvoRo
             dialog.DialogEnded -= OnDialogEnded;
             MenuManager.Instance.CloseMenu<DialogMenu>();
 
-            // The first dialog at raid 7 plays the wave introduction before the raid. Every other
+            // The first dialog at the first wave node plays the wave introduction before the raid. Every other
             // dialog goes straight into the raid.
-            if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId == 7 && !Singleton<PlayerProgressManager>.Instance.WaveIntroFinished)
+            if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId == WorldMapSettings.WaveNode1 && !Singleton<PlayerProgressManager>.Instance.WaveIntroFinished)
             {
                 IntroduceWave();
             }
@@ -419,14 +419,14 @@ namespace AlvoRo
             // The main menu opens while the fade is fully opaque, before this screen is
             // deactivated.
             MenuManager.Instance.OpenMenu<MainMenu>();
-            AlvoRo.ScreenManager.Instance.DeactivateScreen<WorldMapScreen>();
+            ScreenManager.Instance.DeactivateScreen<WorldMapScreen>();
         }
 
         private void CreateTrackPoints()
         {
             // Each track segment joins a node to the next one in the list, so the last node never
             // starts a segment. Segments are skipped at a destroyed node on either end, for nodes
-            // that already have one, and for ids above 124.
+            // that already have one, and from the last node on.
             for (int i = 0; i < _nodes.Count - 1; i++)
             {
                 var startNode = _nodes[i];
@@ -436,7 +436,7 @@ namespace AlvoRo
                     continue;
                 }
                 
-                if (_nodesTrackPoints.ContainsKey(startNode.RaidId) || startNode.RaidId > 124)
+                if (_nodesTrackPoints.ContainsKey(startNode.RaidId) || startNode.RaidId >= WorldMapSettings.LastNodeIndex)
                 {
                     continue;
                 }
@@ -462,8 +462,8 @@ namespace AlvoRo
                 // unchanged.
                 if (dir != Vector2.zero)
                 {
-                    var upd = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-                    newTrackPoint.rotation = Quaternion.AngleAxis(upd, Vector3.forward);
+                    var angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+                    newTrackPoint.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
                 }
 
                 _nodesTrackPoints.Add(startNode.RaidId, newTrackPoint.gameObject);
@@ -545,7 +545,7 @@ namespace AlvoRo
                 destructedNodes = Enumerable.Repeat(false, Singleton<WorldMapManager>.Instance.Locations.Count).ToList();
             }
 
-            List<AbstractWorldMapNodeButton> _orderedNodes = new List<AbstractWorldMapNodeButton>();
+            List<AbstractWorldMapNodeButton> orderedNodes = new List<AbstractWorldMapNodeButton>();
 
             for (int i = 0; i < Singleton<WorldMapManager>.Instance.Locations.Count; i++)
             {
@@ -610,12 +610,12 @@ namespace AlvoRo
                 // not destroyed.
                 newNode.Init(raidId, destructedNodes.ElementAtOrDefault(i));
                 newNode.name = "#" + raidId + " RaidNode";
-                _orderedNodes.Add(newNode);
+                orderedNodes.Add(newNode);
             }
 
             // Reparenting keeps world positions. Putting each node first reverses the sibling
             // order, so earlier raids are drawn on top of later ones.
-            foreach (var node in _orderedNodes)
+            foreach (var node in orderedNodes)
             {
                 node.transform.SetParent(_nodesParent, true);
                 node.transform.SetAsFirstSibling();
@@ -631,10 +631,10 @@ namespace AlvoRo
             {
                 _nodes[i].SetActualRaidId(raidId);
                 // The window is measured in node list positions but compared against raid ids. For
-                // example, raid 30 keeps the nodes at positions 20 to 40 active. Nodes with ids
-                // above 125 and destroyed nodes always stay hidden.
+                // example, raid 30 keeps the nodes at positions 20 to 40 active. Nodes past the
+                // last node and destroyed nodes always stay hidden.
                 var status = i >= idxMin && i <= idxMax;
-                status &= _nodes[i].RaidId <= 125;
+                status &= _nodes[i].RaidId <= WorldMapSettings.LastNodeIndex;
                 _nodes[i].gameObject.SetActive(status && !_nodes[i].IsDestructed);
             }
         }
@@ -714,7 +714,7 @@ namespace AlvoRo
             
             if (move > 0)
             {
-                // The merchant walk is started without waiting so it runs alongside the scroll;
+                // The mercenary's walk is started without waiting so it runs alongside the scroll;
                 // only the scroll is awaited, so both tweens play together and the next step
                 // begins when the 1.05 second scroll finishes.
                 StartCoroutine(ProcessMoveMercToNextRaid());
@@ -725,8 +725,8 @@ namespace AlvoRo
                 yield return StartCoroutine(ProcessMoveMercToNextRaid());
             }
 
-            // From 125 on the game is completed instead of advancing to the next raid.
-            if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId >= 125)
+            // From the last node on the game is completed instead of advancing to the next raid.
+            if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId >= WorldMapSettings.LastNodeIndex)
             {
                 GameManager.Instance.CompleteGame(true);
                 Close();
@@ -735,9 +735,9 @@ namespace AlvoRo
             {
                 Singleton<PlayerProgressManager>.Instance.CurrentRaidId++;
 
-                // Reaching 15 hands control to the wave's disappear animation, which calls Init
+                // Reaching the second wave node hands control to the wave's disappear animation, which calls Init
                 // itself. Here _wave must already have been created by SetupWave.
-                if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId == 15)
+                if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId == WorldMapSettings.WaveNode2)
                 {
                     _animated = false;
                     NodesLocked = false;
@@ -826,23 +826,23 @@ namespace AlvoRo
         {
             // The farm button for the current section is used only from section 10 on, which is
             // raid id 20 and above. It is null when the section has no panel.
-            int raidId = Singleton<PlayerProgressManager>.Instance.CurrentRaidId / 2;
+            int sectionIndex = Singleton<PlayerProgressManager>.Instance.CurrentRaidId / 2;
 
-            if (raidId < 10)
+            if (sectionIndex < 10)
             {
                 return null;
             }
-            var _section = _backgrounds.ElementAtOrDefault(raidId);
-            return _section == null ? null : _section.FarmNode;
+            var section = _backgrounds.ElementAtOrDefault(sectionIndex);
+            return section == null ? null : section.FarmNode;
         }
         
         private AbstractWorldMapNodeButton GetPrevFarmRaidButton()
         {
-            int raidId = Singleton<PlayerProgressManager>.Instance.CurrentRaidId / 2;
+            int sectionIndex = Singleton<PlayerProgressManager>.Instance.CurrentRaidId / 2;
             
             // At section 0 this looks up index -1 and returns null.
-            var _section = _backgrounds.ElementAtOrDefault(raidId - 1);
-            return _section == null ? null : _section.FarmNode;
+            var section = _backgrounds.ElementAtOrDefault(sectionIndex - 1);
+            return section == null ? null : section.FarmNode;
         }
         
         private AbstractWorldMapNodeButton GetCurrentRaidButton()

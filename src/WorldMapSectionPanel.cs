@@ -80,20 +80,20 @@ namespace AlvoRo
                 leftDecor = true;
             }
 
-            _firstDecoration.gameObject.SetActive(leftDecor);
-            _secondDecoration.gameObject.SetActive(rightDecor);
-            var leftSprite = _firstDecoration.GetComponent<Decoration>();
-            if (leftSprite != null)
+            _firstDecoration.SetActive(leftDecor);
+            _secondDecoration.SetActive(rightDecor);
+            var leftDecoration = _firstDecoration.GetComponent<Decoration>();
+            if (leftDecoration != null)
             {
                 // Decoration ids pair up per section: left uses 2*index, right 2*index+1,
                 // zero-padded to three digits, so index 5 gives "010" and "011".
-                leftSprite.Init((index * 2).ToString("D3"), index <= 15);
+                leftDecoration.Init((index * 2).ToString("D3"), index <= 15);
             }
 
-            var rightSprite = _secondDecoration.GetComponent<Decoration>();
-            if (rightSprite != null)
+            var rightDecoration = _secondDecoration.GetComponent<Decoration>();
+            if (rightDecoration != null)
             {
-                rightSprite.Init((index * 2 + 1).ToString("D3"),
+                rightDecoration.Init((index * 2 + 1).ToString("D3"),
                     index <= 15);
             }
         }
