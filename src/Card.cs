@@ -145,12 +145,12 @@ namespace AlvoRo {
 				shields[curShield].gameObject.SetActive(true);
 				shields[curShield++].sprite = Sprites.GetSprite(a.Icon);
 			}
-			var currentLocationId = PlayerProgressManager.Instance.CurrentRaidId;
+			var currentRaidId = PlayerProgressManager.Instance.CurrentRaidId;
 			bars[0].gameObject.SetActive(true);
 			// Health and damage are shown as scaled by difficulty for the current raid.
-			bars[0].Init("icon_health", DifficultyManager.Instance.ModifiedHealth(monster.Health, currentLocationId), new Color(1f, 1f, 1f, 1f));
+			bars[0].Init("icon_health", DifficultyManager.Instance.ModifiedHealth(monster.Health, currentRaidId), new Color(1f, 1f, 1f, 1f));
 			bars[1].gameObject.SetActive(true);
-			bars[1].Init("icon_damage", DifficultyManager.Instance.ModifiedDamage(monster.Damage, currentLocationId), new Color(1f, 1f, 1f, 1f));
+			bars[1].Init("icon_damage", DifficultyManager.Instance.ModifiedDamage(monster.Damage, currentRaidId), new Color(1f, 1f, 1f, 1f));
 
 			UpdateCover("card_gold", "card_monster");
 		}

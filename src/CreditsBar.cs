@@ -119,11 +119,11 @@ namespace AlvoRo
         {
             // Digit count via log10: 4321 gives 4 digits and returns 9999. An input of 0 gives
             // log10 = -infinity, so the loop bounds depend on that cast.
-            var numOfSigns = (int)Math.Log10(input) + 1;
+            var digitCount = (int)Math.Log10(input) + 1;
 
             var result = 0;
 
-            for (var i = 0; i < numOfSigns; i++)
+            for (var i = 0; i < digitCount; i++)
             {
                 result += (int)(Math.Pow(10, i) * 9);
             }

@@ -201,10 +201,10 @@ namespace AlvoRo
                 string[] dataAmmo = B64X.Decrypt(dataAmmoStr, EncryptionPassword).Split(' ');
                 foreach (string t in dataAmmo)
                 {
-                    string[] view = t.Split('*');
+                    string[] pair = t.Split('*');
                     // Enum.Parse throws if a saved name no longer exists in AmmoType.
-                    AmmoType type = (AmmoType) Enum.Parse(typeof(AmmoType), view[0]);
-                    _ammo[type] = Convert.ToInt32(view[1]);
+                    AmmoType type = (AmmoType) Enum.Parse(typeof(AmmoType), pair[0]);
+                    _ammo[type] = Convert.ToInt32(pair[1]);
                 }
             }
         }
@@ -217,10 +217,10 @@ namespace AlvoRo
                 string[] dataWeapons = B64X.Decrypt(dataWeaponsStr, EncryptionPassword).Split(' ');
                 foreach (string t in dataWeapons)
                 {
-                    string[] view = t.Split('*');
-                    WeaponType type = (WeaponType) Enum.Parse(typeof(WeaponType), view[0]);
+                    string[] pair = t.Split('*');
+                    WeaponType type = (WeaponType) Enum.Parse(typeof(WeaponType), pair[0]);
                     WeaponSettings settings = Weapons.Instance[type];
-                    int count = Convert.ToInt32(view[1]);
+                    int count = Convert.ToInt32(pair[1]);
                     // Rebuilds one Weapon per saved count; these get fresh settings with no owner.
                     for (int j = 0; j < count; j++)
                     {

@@ -28,8 +28,7 @@ namespace AlvoRo
         {
             get
             {
-                MercenaryType type = (MercenaryType)Enum.Parse(typeof(MercenaryType), mercType);
-                return this[type];
+                return this[(MercenaryType)Enum.Parse(typeof(MercenaryType), mercType)];
             }
         }
 
@@ -80,8 +79,7 @@ namespace AlvoRo
 
         public List<string> GetHiddenMercenaries()
         {
-            var cards = _mercenaries.Values.Where(x => x.IsHidden).Select(x => x.Id).ToList();
-            return cards;
+            return _mercenaries.Values.Where(x => x.IsHidden).Select(x => x.Id).ToList();
         }
 
         public bool IsMercenarieLocked(MercenaryType mercenaryType) => !this[mercenaryType].IsUnlocked;
@@ -130,7 +128,7 @@ namespace AlvoRo
         public bool CanLevelUpMerc(MercenaryType mercenaryType)
         {
             Mercenary merc = this[mercenaryType];
-            return merc.IsUnlocked && merc.Level < 4;
+            return merc.IsUnlocked && merc.Level < Mercenary.MaxLevel;
         }
 
         public void LevelUpMerc(MercenaryType mercenaryType)
@@ -179,8 +177,8 @@ namespace AlvoRo
             var mercenary = this[mercenaryType];
             if (mercenary.StartWeapon != WeaponType.None)
             {
-                var w = mercenary.AddAndEquipWeapon(mercenary.StartWeapon);
-                GlobalInventory.Instance.AddAmmo(w.AmmoType, mercenary.StartAmmo);
+                var weapon = mercenary.AddAndEquipWeapon(mercenary.StartWeapon);
+                GlobalInventory.Instance.AddAmmo(weapon.AmmoType, mercenary.StartAmmo);
             }
         }
 

@@ -10,7 +10,7 @@ namespace AlvoRo
     /// </summary>
     public class Mercenary
     {
-        private const int MaxLevel = 4;
+        public const int MaxLevel = 4;
 
         private readonly MercenarySettings _settings;
         private readonly Dictionary<PerkType, Perk> _perks;

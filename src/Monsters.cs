@@ -34,8 +34,7 @@ namespace AlvoRo
         {
             get
             {
-                MonsterType monsterType = (MonsterType)Enum.Parse(typeof(MonsterType), type);
-                return this[monsterType];
+                return this[(MonsterType)Enum.Parse(typeof(MonsterType), type)];
             }
         }
 
@@ -128,8 +127,7 @@ namespace AlvoRo
             var data = PlayerPrefs.GetString("Monsters.data", string.Empty);
             if (!string.IsNullOrEmpty(data))
             {
-                var data2 = data;
-                data = B64X.Decrypt(data2, EncryptionPassword);
+                data = B64X.Decrypt(data, EncryptionPassword);
                 _unlockedMonsters.AddRange(data.Split(' ').Select(l => (MonsterType)Convert.ToInt32(l)).ToArray());
             }
 
@@ -151,8 +149,7 @@ namespace AlvoRo
             {
                 return;
             }
-            var data2 = data;
-            data = B64X.Decrypt(data2, EncryptionPassword);
+            data = B64X.Decrypt(data, EncryptionPassword);
             _viewedMonsters.AddRange(data.Split(' ').Select(l => (MonsterType)Convert.ToInt32(l)).ToArray());
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AlvoRo;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
@@ -151,9 +150,9 @@ namespace AlvoRo {
 
 		private IEnumerator ProcessShowArrows()
 		{
-			foreach (Image arrow2 in arrows)
+			foreach (Image arrow in arrows)
 			{
-				arrow2.color = new Color(1f, 1f, 1f, 0.5f);
+				arrow.color = new Color(1f, 1f, 1f, 0.5f);
 			}
 			// The highlight walks from the last arrow to the first, 0.3 s per step, then wraps.
 			int activeArrow = arrows.Count - 1;
@@ -208,15 +207,14 @@ namespace AlvoRo {
 			yield return new WaitForSeconds(0.25f);
 			openGoldboxTip.gameObject.SetActive(false);
 			activeGoldbox.gameObject.SetActive(false);
-			foreach (Image item2 in arrows)
+			foreach (Image arrow in arrows)
 			{
-				item2.gameObject.SetActive(false);
+				arrow.gameObject.SetActive(false);
 			}
-			// Index 0 is dealt last and always gets rarity 1; every other card asks for rarity 0.
+			// Index 0 is dealt last and always gets a rare card; every other card asks for a common one.
 			for (int i = reversedCards.Count - 1; i >= 0; i--)
 			{
-				int requriedRarity = ((i == 0) ? 1 : 0);
-				Card card = GetRandomCard((CardRarity)requriedRarity);
+				Card card = GetRandomCard(i == 0 ? CardRarity.Rare : CardRarity.Common);
 				// Zero x scale hides the card face until its ReversedCard flips it.
 				card.transform.localScale = new Vector3(0f, 1f, 1f);
 				reversedCards[i].FakeOpen = false;
@@ -227,7 +225,7 @@ namespace AlvoRo {
 			}
 			// Resumes only after every dealt card has been deactivated, so the player must flip
 			// and dismiss all of them.
-			yield return new WaitWhile(() => tempCards.Any((Card x) => x.gameObject.activeSelf));
+			yield return new WaitWhile(() => tempCards.Any(x => x.gameObject.activeSelf));
 			whitefade.gameObject.SetActive(true);
 			whitefade.DOFade(1f, 0.25f).SetLoops(2, LoopType.Yoyo).OnComplete(delegate
 			{
@@ -237,9 +235,9 @@ namespace AlvoRo {
 			dragGoldbox.IsEnabled = true;
 			activeGoldbox.gameObject.SetActive(true);
 			openGoldboxTip.gameObject.SetActive(true);
-			foreach (Image item3 in arrows)
+			foreach (Image arrow in arrows)
 			{
-				item3.gameObject.SetActive(true);
+				arrow.gameObject.SetActive(true);
 			}
 			foreach (Card item in tempCards)
 			{
@@ -266,10 +264,10 @@ namespace AlvoRo {
 			CardInfo randomCard = SingletonSettings<Cards>.Instance.GetRandomCard(requriedRarity);
 			// The rarity passed in is forced onto the card before SetModel, so the card shows the
 			// requested rarity.
-			Card component = _cardPool.Get().GetComponent<Card>();
-			component.CardRarity = requriedRarity;
-			component.SetModel(randomCard, false);
-			return component;
+			Card card = _cardPool.Get().GetComponent<Card>();
+			card.CardRarity = requriedRarity;
+			card.SetModel(randomCard, false);
+			return card;
 		}
 	}
 }

@@ -51,7 +51,7 @@ namespace AlvoRo
 		        Singleton<Credits>.Instance.Changed -= OnCreditsChanged;
         }
 
-        private void OnCreditsChanged(int i, int i1)
+        private void OnCreditsChanged(int value, int delta)
         {
             Refresh();
         }

@@ -1,5 +1,4 @@
 using System.Linq;
-using AlvoRo;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
@@ -22,15 +21,14 @@ namespace AlvoRo {
 		{
 			buttonOk.onClick.AddListener(OnCloseButtonClick);
 			altBackButton.onClick.AddListener(OnCloseButtonClick);
-			QuestPanel[] array = questPanels;
-			foreach (QuestPanel questPanel in array)
+			foreach (QuestPanel questPanel in questPanels)
 			{
 				questPanel.OnRewardGained += OnRewardGained;
 			}
-			int ind = 0;
+			int slot = 0;
 			foreach (Quest actualQuest in SingletonSettings<Quests>.Instance.ActualQuests)
 			{
-				questPanels[ind++].Init(actualQuest);
+				questPanels[slot++].Init(actualQuest);
 			}
 		}
 
@@ -39,10 +37,10 @@ namespace AlvoRo {
 			// After a claim all panels are re-initialised because the list of actual quests may
 			// change.
 			SingletonSettings<Quests>.Instance.GainRewardForQuest(quest);
-			int ind = 0;
+			int slot = 0;
 			foreach (Quest actualQuest in SingletonSettings<Quests>.Instance.ActualQuests)
 			{
-				questPanels[ind++].Init(actualQuest);
+				questPanels[slot++].Init(actualQuest);
 			}
 		}
 
@@ -53,7 +51,7 @@ namespace AlvoRo {
 		public override void OnEnterPressed()
 		{
 			base.OnEnterPressed();
-			QuestPanel questPanel = questPanels.FirstOrDefault((QuestPanel x) => x.IsQuestCompleted);
+			QuestPanel questPanel = questPanels.FirstOrDefault(x => x.IsQuestCompleted);
 			if (questPanel == null)
 			{
 				OnCloseButtonClick();

@@ -103,7 +103,7 @@ namespace AlvoRo
             questDesc.text = GetQuestDescription(quest);
 
             // For example, 3 of 10 shows "3/10" and fills the bar to 0.3.
-            progress.gameObject.SetActive(!quest.IsCompleted);
+            progress.SetActive(!quest.IsCompleted);
             progressText.text = quest.CurrentProgress + "/" + quest.MaxProgress;
             progressFilled.fillAmount = (float)quest.CurrentProgress/quest.MaxProgress;
 

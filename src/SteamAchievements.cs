@@ -116,8 +116,7 @@ public class SteamAchievements : MonoBehaviour
             }
             // If the request fails, the flag stays false and the request is retried on the next
             // tick.
-            bool bSuccess = SteamUserStats.RequestCurrentStats();
-            _requestedStats = bSuccess;
+            _requestedStats = SteamUserStats.RequestCurrentStats();
         }
 
         // Nothing is sent until Steam's stats have arrived, so fresh local values cannot overwrite
@@ -139,8 +138,8 @@ public class SteamAchievements : MonoBehaviour
         {
             foreach (var stat in this.SteamStats)
             {
-                // Key 0 is skipped because it is not sent as a stat.
-                if (stat.Key == 0)
+                // None is skipped because it is not sent as a stat.
+                if (stat.Key == SteamStat.None)
                 {
                     continue;
                 }
@@ -148,9 +147,8 @@ public class SteamAchievements : MonoBehaviour
                 SteamUserStats.SetStat(stat.Key.ToString(), stat.Value);
             }
 
-            bool bSuccess = SteamUserStats.StoreStats();
             // A failed store keeps the flag set, so it is retried on the next tick.
-            this._storeStats = !bSuccess;
+            this._storeStats = !SteamUserStats.StoreStats();
             return;
         }
     }
@@ -251,18 +249,18 @@ public class SteamAchievements : MonoBehaviour
         }
     }
 
-    private void OnAchievementStored(UserAchievementStored_t cback)
+    private void OnAchievementStored(UserAchievementStored_t callback)
     {
-        if ((ulong)this._gameId == cback.m_nGameID)
+        if ((ulong)this._gameId == callback.m_nGameID)
         {
             // A zero max progress means a real unlock rather than a progress update.
-            if (cback.m_nMaxProgress == 0U)
+            if (callback.m_nMaxProgress == 0U)
             {
-                Debug.Log(string.Format("Achievement '{0}' unlocked!", cback.m_rgchAchievementName));
+                Debug.Log(string.Format("Achievement '{0}' unlocked!", callback.m_rgchAchievementName));
             }
             else
             {
-                Debug.Log(string.Format("Achievement '{0}' progress callback, ({1},{2})", cback.m_rgchAchievementName, cback.m_nCurProgress, cback.m_nMaxProgress));
+                Debug.Log(string.Format("Achievement '{0}' progress callback, ({1},{2})", callback.m_rgchAchievementName, callback.m_nCurProgress, callback.m_nMaxProgress));
             }
         }
     }
