@@ -128,11 +128,11 @@ namespace AlvoRo
 
 		public void SpawnCurrentAmmo(IngameItem item, Vector3 from)
 		{
-			var backpack = FindObjectsOfType<WeaponPanel>().FirstOrDefault(x => x.gameObject.activeInHierarchy);
-			var commonShop = FindObjectsOfType<ArsenalButton>().FirstOrDefault(x => x.gameObject.activeInHierarchy);
-			// When there is no active WeaponPanel, the target comes from the shop button, so one
+			var weaponPanel = FindObjectsOfType<WeaponPanel>().FirstOrDefault(x => x.gameObject.activeInHierarchy);
+			var arsenalButton = FindObjectsOfType<ArsenalButton>().FirstOrDefault(x => x.gameObject.activeInHierarchy);
+			// When there is no active WeaponPanel, the target comes from the arsenal button, so one
 			// of the two must be active.
-			var to = backpack != null ? backpack.AmmoIconTransform : commonShop.AmmoIconTransform;
+			var to = weaponPanel != null ? weaponPanel.AmmoIconTransform : arsenalButton.AmmoIconTransform;
 
 			// Centering the pivot makes icons land in the middle of the ammo icon and not at its
 			// corner.

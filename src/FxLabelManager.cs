@@ -90,11 +90,11 @@ namespace AlvoRo
 			if (freeLabel == null)
 			{
 				freeLabel = Instantiate(_labelPrefab);
-				var transform = freeLabel.GetComponent<Transform>();
-				transform.SetParent(_transform);
+				var labelTransform = freeLabel.GetComponent<Transform>();
+				labelTransform.SetParent(_transform);
 				// Reset after reparenting so the label scales with this object like the prefab
 				// does.
-				transform.localScale = Vector3.one;
+				labelTransform.localScale = Vector3.one;
 
 				_labels.Add(freeLabel);
 			}
@@ -108,9 +108,9 @@ namespace AlvoRo
 			if (freeLabel == null)
 			{
 				freeLabel = Instantiate(_healLabelPrefab);
-				var transform = freeLabel.GetComponent<Transform>();
-				transform.SetParent(_transform);
-				transform.localScale = Vector3.one;
+				var labelTransform = freeLabel.GetComponent<Transform>();
+				labelTransform.SetParent(_transform);
+				labelTransform.localScale = Vector3.one;
 
 				_healLabels.Add(freeLabel);
 			}

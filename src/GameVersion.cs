@@ -76,9 +76,7 @@ public sealed class GameVersion : ICloneable, IComparable, IComparable<GameVersi
 
     public object Clone()
     {
-        var other = new GameVersion(this.Major, this.Minor, this.Build, this.Revision);
-
-        return other;
+        return new GameVersion(this.Major, this.Minor, this.Build, this.Revision);
     }
 
     /// <summary>
@@ -150,11 +148,11 @@ public sealed class GameVersion : ICloneable, IComparable, IComparable<GameVersi
     /// </summary>
     public override int GetHashCode()
     {
-        int num = 0;
-        num |= (this.Major & 15) << 28;
-        num |= (this.Minor & 0xff) << 20;
-        num |= (this.Build & 0xff) << 12;
-        return (num | (this.Revision & 0xfff));
+        int hash = 0;
+        hash |= (this.Major & 15) << 28;
+        hash |= (this.Minor & 0xff) << 20;
+        hash |= (this.Build & 0xff) << 12;
+        return (hash | (this.Revision & 0xfff));
     }
 
     public override string ToString()
@@ -187,7 +185,7 @@ public sealed class GameVersion : ICloneable, IComparable, IComparable<GameVersi
                 }
             case 4:
                 {
-                    return string.Format("{0}.{1}.{2}.{3}", new object[] { this.Major, this.Minor, this.Build, this.Revision });
+                    return string.Format("{0}.{1}.{2}.{3}", this.Major, this.Minor, this.Build, this.Revision);
                 }
         }
         throw new ArgumentException("fieldCount");

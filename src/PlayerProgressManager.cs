@@ -1,4 +1,3 @@
-using AlvoRo;
 using UnityEngine;
 
 namespace AlvoRo

@@ -102,8 +102,8 @@ namespace AlvoRo {
             PlayerPrefs.DeleteKey("StatManager.TotalRoomsExplored");
 
             // One key per MercenaryType, using the member name in lower case.
-            foreach (MercenaryType mc in Enum.GetValues(typeof(MercenaryType)))
-                PlayerPrefs.DeleteKey($"GlobalInventory.{mc.ToString().ToLower()}");
+            foreach (MercenaryType mercenaryType in Enum.GetValues(typeof(MercenaryType)))
+                PlayerPrefs.DeleteKey($"GlobalInventory.{mercenaryType.ToString().ToLower()}");
 
             PlayerPrefs.Save();
         }

@@ -38,20 +38,20 @@ namespace AlvoRo {
 		{
 			// Builds a cycle over all Lang values so each button press moves to the next one and
 			// the last wraps to the first.
-			List<Lang> list = Enum.GetValues(typeof(Lang)).Cast<Lang>().ToList();
+			List<Lang> langs = Enum.GetValues(typeof(Lang)).Cast<Lang>().ToList();
 			_languages = new Dictionary<Lang, Lang>();
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < langs.Count; i++)
 			{
-				_languages[list[i]] = list[(i + 1) % list.Count];
+				_languages[langs[i]] = langs[(i + 1) % langs.Count];
 			}
-			musicVolumeSlider.maxValue = 20f;
+			musicVolumeSlider.maxValue = MaxVolumeSliderValue;
 			musicVolumeSlider.onValueChanged.AddListener(OnMusicSliderChanged);
 			// Listener is added before value is set so the percent label is written at startup;
 			// this also writes the rounded volume back.
-			musicVolumeSlider.value = Mathf.RoundToInt(SettingsManager.MusicVolume * 20f);
-			soundVolumeSlider.maxValue = 20f;
+			musicVolumeSlider.value = Mathf.RoundToInt(SettingsManager.MusicVolume * MaxVolumeSliderValue);
+			soundVolumeSlider.maxValue = MaxVolumeSliderValue;
 			soundVolumeSlider.onValueChanged.AddListener(OnSoundSliderChanged);
-			soundVolumeSlider.value = Mathf.RoundToInt(SettingsManager.SoundVolume * 20f);
+			soundVolumeSlider.value = Mathf.RoundToInt(SettingsManager.SoundVolume * MaxVolumeSliderValue);
 			buttonLang.onClick.AddListener(OnLangButtonClicked);
 			buttonCredits.onClick.AddListener(OnCreditsButtonClicked);
 			buttonStats.onClick.AddListener(OnStatsButtonClicked);
@@ -69,10 +69,9 @@ namespace AlvoRo {
 			OnGameSpeedChanged(SettingsManager.GameSpeed);
 			if (Singleton<PlayerProgressManager>.Instance.TimesReachedSpaceship <= 0)
 			{
-				Graphic[] speedrunObjects = _speedrunObjects;
-				for (int i = 0; i < speedrunObjects.Length; i++)
+				for (int i = 0; i < _speedrunObjects.Length; i++)
 				{
-					speedrunObjects[i].color = Color.gray;
+					_speedrunObjects[i].color = Color.gray;
 				}
 				_speedrunCanvas.alpha = 0.5f;
 				// Speedrun stays greyed and unclickable until the spaceship has been reached at
@@ -100,9 +99,7 @@ namespace AlvoRo {
 
 		private void OnLangButtonClicked()
 		{
-			Lang currentLang = Singleton<LocalizationManager>.Instance.CurrentLang;
-			Lang lang = _languages[currentLang];
-			Singleton<LocalizationManager>.Instance.ChangeLang(lang);
+			Singleton<LocalizationManager>.Instance.ChangeLang(_languages[Singleton<LocalizationManager>.Instance.CurrentLang]);
 		}
 
 		private void OnCreditsButtonClicked()
@@ -117,14 +114,14 @@ namespace AlvoRo {
 
 		private void OnMusicSliderChanged(float volume)
 		{
-			musicVolumePercentText.text = Mathf.RoundToInt(volume * 5f) + "%";
-			SettingsManager.MusicVolume = volume / 20f;
+			musicVolumePercentText.text = Mathf.RoundToInt(volume * StepVolumeSliderValue) + "%";
+			SettingsManager.MusicVolume = volume / MaxVolumeSliderValue;
 		}
 
 		private void OnSoundSliderChanged(float volume)
 		{
-			soundVolumePercentText.text = Mathf.RoundToInt(volume * 5f) + "%";
-			SettingsManager.SoundVolume = volume / 20f;
+			soundVolumePercentText.text = Mathf.RoundToInt(volume * StepVolumeSliderValue) + "%";
+			SettingsManager.SoundVolume = volume / MaxVolumeSliderValue;
 		}
 
 		private void OnSpeedSliderChanged(float value)
