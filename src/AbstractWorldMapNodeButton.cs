@@ -47,8 +47,8 @@ namespace AlvoRo
             IsDestructed = isDestructed;
             RaidId = raidId;
 
-            // Nodes past the last node and nodes that have already been destroyed are switched off at
-            // once.
+            // Nodes past the last node and nodes that have already been destroyed are switched off
+            // at once.
             if (RaidId > WorldMapSettings.LastNodeIndex || IsDestructed)
             {
                 Hide(true);

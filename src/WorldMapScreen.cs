@@ -116,8 +116,8 @@ namespace AlvoRo
         {
             var currentRaidId = Singleton<PlayerProgressManager>.Instance.CurrentRaidId;
             
-            // At the first wave node the wave appears only after its introduction has both started and
-            // finished. Otherwise the introduction is driven by the dialog flow through
+            // At the first wave node the wave appears only after its introduction has both started
+            // and finished. Otherwise the introduction is driven by the dialog flow through
             // IntroduceWave.
             if (currentRaidId == WorldMapSettings.WaveNode1)
             {
@@ -354,8 +354,8 @@ namespace AlvoRo
             dialog.DialogEnded -= OnDialogEnded;
             MenuManager.Instance.CloseMenu<DialogMenu>();
 
-            // The first dialog at the first wave node plays the wave introduction before the raid. Every other
-            // dialog goes straight into the raid.
+            // The first dialog at the first wave node plays the wave introduction before the raid.
+            // Every other dialog goes straight into the raid.
             if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId == WorldMapSettings.WaveNode1 && !Singleton<PlayerProgressManager>.Instance.WaveIntroFinished)
             {
                 IntroduceWave();
@@ -735,8 +735,8 @@ namespace AlvoRo
             {
                 Singleton<PlayerProgressManager>.Instance.CurrentRaidId++;
 
-                // Reaching the second wave node hands control to the wave's disappear animation, which calls Init
-                // itself. Here _wave must already have been created by SetupWave.
+                // Reaching the second wave node hands control to the wave's disappear animation,
+                // which calls Init itself. Here _wave must already have been created by SetupWave.
                 if (Singleton<PlayerProgressManager>.Instance.CurrentRaidId == WorldMapSettings.WaveNode2)
                 {
                     _animated = false;
